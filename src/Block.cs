@@ -356,7 +356,7 @@ public class Block : BMRecycler
 		Block.drawCount++;
 	}
 
-	public Tweener SnapTo(Vector2 pos, bool success)
+	public Tweener SnapTo(Vector2 pos, bool success = true)
 	{
 		this.isSnapping = true;
 		// Raises z by 3.2 on arrival; the tween id is the transform's instance id so it can be

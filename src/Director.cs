@@ -43,6 +43,8 @@ public class Director : MonoBehaviour
         // Migration runs before deserialization so the loaded data is in the migrated format.
         DataMigration.InstantSaveMigration();
         DataContainer<Data.Root>.Data.instantSaveData = SaveInstantData.DeserializeGame();
+
+        PriveLio.Quest.QuestManager.Init();
     }
 	
 	void Start()

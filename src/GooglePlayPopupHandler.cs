@@ -1,5 +1,6 @@
 using UnityEngine;
 using PriveLio;
+using Context = PriveLio.Context;
 using UnityEngine.SocialPlatforms;
 using Data;
 

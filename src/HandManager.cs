@@ -1,4 +1,3 @@
-using BJConst;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using UnityEngine;

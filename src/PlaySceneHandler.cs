@@ -1,5 +1,6 @@
 using UnityEngine;
 using PriveLio;
+using Context = PriveLio.Context;
 using PriveLio.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;

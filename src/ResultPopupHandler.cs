@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using PriveLio;
+using Context = PriveLio.Context;
 using PriveLio.Quest;
 using PriveLio.Diagnostics;
 using System;

@@ -1,5 +1,4 @@
 using PriveLio.Quest;
-using BJConst;
 using Holoville.HOTween;
 using UnityEngine;
 

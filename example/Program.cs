@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// The start: does the engine host's part. It boots the engine stand-in with a PlayerPrefs file and
+/// a portrait screen, loads the first level and plays the commands read from standard input as a
+/// device would give them. The screen goes to standard output, the stand-ins' prints to standard
+/// error.
+/// </summary>
+public static class Program
+{
+    const int SCREEN_WIDTH = 720;
+    const int SCREEN_HEIGHT = 1280;
+    const float COMMAND_SECONDS = 2f;
+
+    public static int Main(string[] args)
+    {
+        string prefs = "blockpuzzle.prefs";
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--prefs" && i + 1 < args.Length)
+            {
+                prefs = args[++i];
+            }
+            else
+            {
+                Console.Error.WriteLine("usage: BlockPuzzle [--prefs FILE]   (commands on standard input)");
+                return 2;
+            }
+        }
+
+        EngineHost.Boot(prefs, SCREEN_WIDTH, SCREEN_HEIGHT);
+        EngineHost.LoadLevel("EmptyScene");
+        EngineHost.Wait(COMMAND_SECONDS);
+
+        bool quit = false;
+        string line;
+        while (!quit && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            Console.WriteLine("> " + string.Join(" ", words));
+            quit = words[0] == "quit";
+            try
+            {
+                Run(words);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e.Message);
+            }
+        }
+        // quit, and the game's own Application.Quit (Quit in the warning popup), end the app.
+        if (quit || EngineHost.QuitRequested)
+        {
+            EngineHost.Quit();
+        }
+        return 0;
+    }
+
+    static void Run(string[] words)
+    {
+        switch (words[0])
+        {
+            case "quit":
+                return;
+            case "show":
+                Show();
+                break;
+            case "drag":
+                Drag(Int(words, 1), Int(words, 2), Int(words, 3));
+                break;
+            case "tap":
+                Tap(Int(words, 1));
+                break;
+            case "press":
+                Press(words.Length > 1 ? words[1] : string.Empty);
+                break;
+            case "back":
+                EngineHost.PressBack();
+                break;
+            case "pause":
+                EngineHost.Pause();
+                break;
+            case "resume":
+                EngineHost.Resume();
+                break;
+            case "wait":
+                EngineHost.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                return;
+            default:
+                Console.WriteLine("! commands: show, drag S C R, tap S, press NAME, back, pause, resume, wait SECONDS, quit");
+                return;
+        }
+        EngineHost.Wait(COMMAND_SECONDS);
+    }
+
+    static int Int(string[] words, int index)
+    {
+        return int.Parse(words[index], CultureInfo.InvariantCulture);
+    }
+
+    // ---- input, as a finger on the screen
+
+    static Vector3 ToScreen(Vector3 world)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        return new Vector3(p.x, p.y, 0f);
+    }
+
+    static void Touch(Vector3 world, bool pressed, int frames)
+    {
+        EngineHost.SetMouse(ToScreen(world), pressed);
+        EngineHost.Step(frames);
+    }
+
+    static Block SlotBlock(int slot)
+    {
+        BlockJam blockJam = UnityEngine.Object.FindObjectOfType<BlockJam>();
+        Block block = blockJam == null ? null : blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED && b.gameObject.activeInHierarchy);
+        if (block == null)
+        {
+            throw new InvalidOperationException("no block in slot " + slot);
+        }
+        return block;
+    }
+
+    static void Tap(int slot)
+    {
+        Vector3 at = SlotBlock(slot).transform.position;
+        Touch(at, true, 1);
+        Touch(at, false, 1);
+    }
+
+    /// <summary>
+    /// Presses the block, moves the finger over a few frames until the block's first tile lies over
+    /// the cell (the block is held above the finger), and lets go.
+    /// </summary>
+    static void Drag(int slot, int column, int row)
+    {
+        Block block = SlotBlock(slot);
+        Board board = UnityEngine.Object.FindObjectOfType<BlockJam>().board;
+        if (column < 0 || column >= board.Width || row < 0 || row >= board.Height)
+        {
+            throw new InvalidOperationException("no cell " + column + " " + row);
+        }
+        Vector3 cell = board.Tiles[row * board.Width + column].transform.position;
+        Vector3 start = block.transform.position;
+        Touch(start, true, 1);
+
+        Vector3 finger = cell + Vector3.down * 3f;
+        const int moves = 6;
+        for (int i = 1; i <= moves; i++)
+        {
+            Touch(Vector3.Lerp(start, finger, (float)i / moves), true, 1);
+        }
+        EngineHost.Step(6);
+        for (int i = 0; i < 4 && block.Tiles.Count > 0; i++)
+        {
+            Vector3 miss = cell - block.Tiles[0].transform.position;
+            miss.z = 0f;
+            if (miss.magnitude < 0.05f)
+            {
+                break;
+            }
+            finger += miss;
+            Touch(finger, true, 3);
+        }
+        Touch(finger, false, 1);
+    }
+
+    static void Press(string name)
+    {
+        GameObject layer = TopLayer();
+        BoxCollider box = layer == null ? null : layer.GetComponentsInChildren<BoxCollider>()
+            .FirstOrDefault(b => b.enabled && b.name == name && IsButton(b.gameObject));
+        if (box == null)
+        {
+            throw new InvalidOperationException("no button or toggle " + name + " on the top layer");
+        }
+        Vector3 at = box.bounds.center;
+        Touch(at, true, 1);
+        Touch(at, false, 1);
+    }
+
+    static bool IsButton(GameObject go)
+    {
+        return go.GetComponent<tk2dUIItem>() != null && go.GetComponent<BoardTile>() == null
+            || go.GetComponent<tk2dUIToggleButton>() != null;
+    }
+
+    /// <summary>
+    /// The top popup, else the scene.
+    /// </summary>
+    static GameObject TopLayer()
+    {
+        if (Scene.OpenPopups.Count == 0)
+        {
+            return Scene.CurrentScene;
+        }
+        string top = Scene.OpenPopups[Scene.OpenPopups.Count - 1];
+        return EngineHost.RootObjects.FirstOrDefault(go => go.name == top && go.activeSelf);
+    }
+
+    // ---- the screen as text
+
+    static void Show()
+    {
+        Console.WriteLine("screen: " + (Scene.CurrentSceneName ?? "(none)")
+            + (Scene.OpenPopups.Count > 0 ? " | popups: " + string.Join(", ", Scene.OpenPopups) : string.Empty)
+            + (Scene.IsLocked ? " | input locked" : string.Empty));
+
+        PlaySceneHandler play = UnityEngine.Object.FindObjectOfType<PlaySceneHandler>();
+        if (play != null)
+        {
+            ShowPlay(play);
+        }
+        foreach (QuestBanner banner in UnityEngine.Object.FindObjectsOfType<QuestBanner>())
+        {
+            Console.WriteLine("quest banner: " + string.Join(" / ", Texts(banner.gameObject)));
+        }
+
+        GameObject layer = TopLayer();
+        if (layer != null)
+        {
+            Console.WriteLine("top layer " + layer.name + ":");
+            ShowLayer(layer.transform, "  ");
+        }
+    }
+
+    static void ShowPlay(PlaySceneHandler play)
+    {
+        BlockJam blockJam = play.blockJam;
+        Console.WriteLine("score " + play.currentScoreLabel.text + "   best " + play.highscoreLabel.text
+            + "   state " + blockJam.GameState + (blockJam.newBestImage.gameObject.activeSelf ? "   NEW BEST" : string.Empty)
+            + (blockJam.trophy.gameObject.activeSelf ? "   trophy" : string.Empty));
+        if (blockJam.isTutorialMode)
+        {
+            Console.WriteLine("tutorial step " + (blockJam.Tutorial.CurrentStep + 1) + " of " + blockJam.Tutorial.steps.Length);
+        }
+
+        Board board = blockJam.board;
+        Console.WriteLine("board (# block, * block with a star, . empty, - outside the play area):");
+        for (int y = board.Height - 1; y >= 0; y--)
+        {
+            string row = "  " + y + " ";
+            for (int x = 0; x < board.Width; x++)
+            {
+                BoardTile tile = board.Tiles[y * board.Width + x];
+                row += " " + (!tile.Enable ? "-" : !tile.HasBlock ? "." : tile.HasStar ? "*" : "#");
+            }
+            Console.WriteLine(row);
+        }
+        Console.WriteLine("    " + string.Concat(Enumerable.Range(0, board.Width).Select(x => " " + x)));
+
+        Console.WriteLine("tray:");
+        for (int slot = 0; slot < 3; slot++)
+        {
+            Block block = blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED);
+            if (block == null)
+            {
+                Console.WriteLine("  slot " + slot + ": empty");
+                continue;
+            }
+            bool dimmed = block.Tiles.Count > 0 && block.Tiles[0].sprite.color.a < 1f;
+            Console.WriteLine("  slot " + slot + ": " + block.Type + " turned " + (int)block.Rotation * 90
+                + (dimmed ? ", dimmed" : string.Empty)
+                + (block.IsMagicBlock ? ", magic" : string.Empty)
+                + (block.IsEnabledVideoButton ? ", video button" : string.Empty)
+                + (block.indicator.gameObject.activeSelf || block.indicatorAppear.gameObject.activeSelf ? ", rotate indicator" : string.Empty));
+            foreach (string row in block.Tiles.Count > 0 ? BlockRows(block) : new string[0])
+            {
+                Console.WriteLine("      " + row);
+            }
+        }
+
+        Console.WriteLine("gauge " + Mathf.RoundToInt(blockJam.progress.material.GetFloat("_Angle")) + "% (stars " + blockJam.GaugeCount
+            + ")   badge " + (blockJam.badge.activeSelf ? blockJam.chargeCount.text : "off")
+            + "   rotate " + (blockJam.rotateButton.activeSelf ? (blockJam.rotateButton.GetComponent<tk2dUIToggleButton>().IsOn ? "on" : "ready") : "not charged")
+            + (blockJam.rotateCurtain.activeSelf ? " (covered)" : string.Empty)
+            + "   rotate video " + (blockJam.rotateVideoButton.activeSelf ? "shown" : "hidden"));
+        if (UnityEngine.Object.FindObjectsOfType<HandManager>().Length > 0)
+        {
+            Console.WriteLine("hand guide shown");
+        }
+    }
+
+    /// <summary>
+    /// The block's tiles as they lie on the screen, top row first.
+    /// </summary>
+    static IEnumerable<string> BlockRows(Block block)
+    {
+        float gap = BJConst.TILE_GAP * block.transform.lossyScale.x;
+        Vector3 first = block.Tiles[0].transform.position;
+        var cells = block.Tiles.Select(t => new
+        {
+            x = Mathf.RoundToInt((t.transform.position.x - first.x) / gap),
+            y = Mathf.RoundToInt((t.transform.position.y - first.y) / gap),
+            star = t.HasStar
+        }).ToList();
+        int minX = cells.Min(c => c.x), maxX = cells.Max(c => c.x), minY = cells.Min(c => c.y), maxY = cells.Max(c => c.y);
+        for (int y = maxY; y >= minY; y--)
+        {
+            string row = string.Empty;
+            for (int x = minX; x <= maxX; x++)
+            {
+                var cell = cells.FirstOrDefault(c => c.x == x && c.y == y);
+                row += cell == null ? " " : cell.star ? "*" : "#";
+            }
+            yield return row.TrimEnd();
+        }
+    }
+
+    /// <summary>
+    /// The visible texts, buttons and toggles, from the top of the screen down.
+    /// </summary>
+    static void ShowLayer(Transform layer, string indent)
+    {
+        List<KeyValuePair<Vector3, string>> lines = new List<KeyValuePair<Vector3, string>>();
+        foreach (Transform t in layer.GetComponentsInChildren<Transform>())
+        {
+            GameObject go = t.gameObject;
+            string text = Text(go);
+            if (!string.IsNullOrEmpty(text) && !go.name.EndsWith("Shadow"))
+            {
+                lines.Add(new KeyValuePair<Vector3, string>(t.position, go.name + " \"" + text + "\""));
+            }
+            BoxCollider box = go.GetComponent<BoxCollider>();
+            if (box != null && IsButton(go))
+            {
+                tk2dUIToggleButton toggle = go.GetComponent<tk2dUIToggleButton>();
+                lines.Add(new KeyValuePair<Vector3, string>(t.position, (toggle != null ? "toggle " + go.name + (toggle.IsOn ? " on" : " off") : "button " + go.name)
+                    + (box.enabled ? string.Empty : " (disabled)")));
+            }
+        }
+        foreach (KeyValuePair<Vector3, string> line in lines.OrderBy(l => -Math.Round(l.Key.y, 1)).ThenBy(l => l.Key.x))
+        {
+            Console.WriteLine(indent + line.Value);
+        }
+    }
+
+    static string Text(GameObject go)
+    {
+        TextMesh mesh = go.GetComponent<TextMesh>();
+        TextMeshPro pro = go.GetComponent<TextMeshPro>();
+        return mesh != null ? mesh.text : pro != null ? pro.text : null;
+    }
+
+    static IEnumerable<string> Texts(GameObject go)
+    {
+        return go.GetComponentsInChildren<Transform>().Where(t => !t.name.EndsWith("Shadow"))
+            .Select(t => Text(t.gameObject)).Where(s => !string.IsNullOrEmpty(s));
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace PriveLio
+{
+    /// <summary>
+    /// Settings from the shipped profile.json, and the time of the first run.
+    /// </summary>
+    public static class Profile
+    {
+        const string INSTALL_TIME_KEY = "Profile.InstallTime";
+
+        public static bool IsEnableCheat = ReadSetting("IsEnableCheat");
+        public static bool IsAdTest = ReadSetting("IsAdTest");
+
+        public static DateTime InstallTime
+        {
+            get
+            {
+                if (!PlayerPrefs.HasKey(INSTALL_TIME_KEY))
+                {
+                    PlayerPrefs.SetString(INSTALL_TIME_KEY, DateTime.Now.ToString("o"));
+                    PlayerPrefs.Save();
+                }
+                return DateTime.Parse(PlayerPrefs.GetString(INSTALL_TIME_KEY), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            }
+        }
+
+        static bool ReadSetting(string name)
+        {
+            using (Stream stream = typeof(Profile).Assembly.GetManifestResourceStream("profile.json"))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                return (bool)JObject.Parse(reader.ReadToEnd())[name];
+            }
+        }
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in for the engine's Transform: the object hierarchy and its local and world placement (namespace UnityEngine).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        Transform parentTransform;
+
+        internal Transform()
+        {
+        }
+
+        public Vector3 localPosition { get; set; }
+
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            set { SetParent(value, true); }
+        }
+
+        public void SetParent(Transform p)
+        {
+            SetParent(p, true);
+        }
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            bool was = gameObject.activeInHierarchy;
+            Vector3 pos = position;
+            Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
+            if (parentTransform != null)
+            {
+                parentTransform.children.Remove(this);
+            }
+            parentTransform = p;
+            if (p != null)
+            {
+                p.children.Add(this);
+            }
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                localScale = p == null ? scale : Divide(scale, p.lossyScale);
+            }
+            if (was != gameObject.activeInHierarchy)
+            {
+                gameObject.Propagate(!was);
+            }
+        }
+
+        public Vector3 position
+        {
+            get { return parent == null ? localPosition : parent.TransformPoint(localPosition); }
+            set { localPosition = parent == null ? value : parent.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return parent == null ? localRotation : parent.rotation * localRotation; }
+            set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return localRotation.eulerAngles; }
+            set { localRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 lossyScale
+        {
+            get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); }
+        }
+
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 p = localPosition + localRotation * Vector3.Scale(localScale, point);
+            return parent == null ? p : parent.TransformPoint(p);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 p = parent == null ? point : parent.InverseTransformPoint(point);
+            return Divide(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
+        }
+
+        static Vector3 Divide(Vector3 a, Vector3 b)
+        {
+            return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
+        }
+
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public Transform root
+        {
+            get { return parent == null ? this : parent.root; }
+        }
+
+        public Transform Find(string n)
+        {
+            Transform t = this;
+            foreach (string part in n.Split('/'))
+            {
+                t = t.children.Find(c => c.gameObject.name == part);
+                if (t == null)
+                {
+                    return null;
+                }
+            }
+            return t;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToArray().GetEnumerator();
+        }
+    }
+}

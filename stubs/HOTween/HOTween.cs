@@ -1,0 +1,112 @@
+// Stand-in for the tween library's entry point (Holoville.HOTween.HOTween): starts tweens and runs them once a frame with the engine.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Holoville.HOTween
+{
+    public static class HOTween
+    {
+        static readonly List<ABSTweenComponent> tweens = new List<ABSTweenComponent>();
+
+        static HOTween()
+        {
+            EngineHost.OnFrame += Update;
+            EngineHost.OnReset += tweens.Clear;
+        }
+
+        public static Tweener To(object target, float duration, TweenParms parms)
+        {
+            Tweener tweener = new Tweener(target, duration, parms);
+            Add(tweener);
+            tweener.Play();
+            return tweener;
+        }
+
+        public static void Complete()
+        {
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                tween.Complete();
+            }
+        }
+
+        public static void Complete(string id)
+        {
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                if (tween.id == id)
+                {
+                    tween.Complete();
+                }
+            }
+        }
+
+        public static void Complete(int intId)
+        {
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                if (tween.intId == intId)
+                {
+                    tween.Complete();
+                }
+            }
+        }
+
+        public static void Complete(object target)
+        {
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                if (tween.HasTarget(target))
+                {
+                    tween.Complete();
+                }
+            }
+        }
+
+        public static void Kill(ABSTweenComponent tween)
+        {
+            if (tween != null)
+            {
+                tween.Kill();
+            }
+        }
+
+        public static void Kill(string id)
+        {
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                if (tween.id == id)
+                {
+                    tween.Kill();
+                }
+            }
+        }
+
+        internal static void Add(ABSTweenComponent tween)
+        {
+            tweens.Add(tween);
+        }
+
+        internal static void Remove(ABSTweenComponent tween)
+        {
+            tweens.Remove(tween);
+        }
+
+        static void Update()
+        {
+            // Tweens started by a callback during this pass wait for the next frame.
+            foreach (ABSTweenComponent tween in tweens.ToArray())
+            {
+                if (tween.HasDeadTarget())
+                {
+                    tween.Kill();
+                }
+                else
+                {
+                    tween.Update(Time.deltaTime);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using PriveLio.Quest;
+using UnityEngine;
+using Xunit;
+
+public class QuestTests
+{
+    // Each counting quest names its target in its ID, after the kind of count it listens to.
+    static readonly Dictionary<string, Action<int>> Raise = new Dictionary<string, Action<int>>
+    {
+        { "Get", n => BlockJam.OnGetPoints(n) },
+        { "Collect", n => BlockJam.OnCollectStars(n) },
+        { "Use", n => BlockJam.OnUseRotates(n) },
+        { "WatchVideos", n => QuestItem.OnWatchVideo(n) }
+    };
+
+    static int Target(Quest quest)
+    {
+        return int.Parse(Regex.Match(quest.ID, @"\d+").Value);
+    }
+
+    static BJQuest Find(string id)
+    {
+        return (BJQuest)QuestManager.Quests.Single(q => q.ID == id);
+    }
+
+    [Fact]
+    public void CountingQuestsAreAchievedAtTheirTargetsAndKeepTheRewardedState()
+    {
+        string prefs = Host.Boot();
+        Assert.Equal(STATE.WAITING, new Get700Points().State);
+        QuestManager.Init();
+        Assert.Equal(20, QuestManager.Quests.Count);
+
+        List<Quest> counting = QuestManager.Quests.Where(q => !((BJQuest)q).IsExperienceReward).OrderBy(Target).ToList();
+        Assert.Equal(17, counting.Count);
+        foreach (Quest quest in counting)
+        {
+            Action<int> raise = Raise[Regex.Match(quest.ID, @"^\D+").Value];
+            Assert.Equal(STATE.TRACKING, quest.State);
+            raise(Target(quest) - 1);
+            Assert.Equal(STATE.TRACKING, quest.State);
+            raise(Target(quest));
+            Assert.Equal(STATE.ACHIEVED, quest.State);
+        }
+
+        Find("Get700Points").State = STATE.REWARDED;
+        BlockJam.OnGetPoints(100000);
+        Assert.Equal(STATE.REWARDED, Find("Get700Points").State);
+
+        // States are kept across starts.
+        Host.Boot(prefs);
+        QuestManager.Init();
+        Assert.Equal(STATE.REWARDED, Find("Get700Points").State);
+        Assert.Equal(STATE.ACHIEVED, Find("Get1000Points").State);
+        Assert.Equal(STATE.TRACKING, Find("WatchVideoToTry1").State);
+    }
+
+    [Fact]
+    public void TryRewardsTurnOnForTheirOwnVideoAndExpireAfterThreeHours()
+    {
+        Host.Boot();
+        QuestManager.Init();
+        BJQuest[] tries = QuestManager.Quests.Cast<BJQuest>().Where(q => q.IsExperienceReward).OrderBy(q => q.ID).ToArray();
+        Assert.Equal(new[] { "WatchVideoToTry1", "WatchVideoToTry2", "WatchVideoToTry3" }, tries.Select(q => q.ID));
+
+        QuestItem.OnWatchVideoToTry("WatchVideoToTry2");
+        Assert.Equal(new[] { false, true, false }, tries.Select(q => q.IsOnReward));
+        tries[1].IsOnReward = false;
+        QuestItem.OnWatchVideoToTry("WatchVideoToTry1");
+        Assert.Equal(new[] { true, false, false }, tries.Select(q => q.IsOnReward));
+
+        const string format = "yyyy/MM/dd HH:mm:ss";
+        tries[0].WatchedVideoTime = DateTime.Now.AddHours(-3).AddMinutes(1).ToString(format);
+        tries[1].IsOnReward = true;
+        tries[1].WatchedVideoTime = DateTime.Now.AddHours(-3).AddSeconds(-1).ToString(format);
+        BJQuest earned = Find("Get700Points");
+        earned.IsOnReward = true;
+
+        // A new game checks the try rewards; the scene's game object is not needed for that.
+        GameObject game = new GameObject("game");
+        game.SetActive(false);
+        typeof(BlockJam).GetMethod("CheckExpireTime", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game.AddComponent<BlockJam>(), null);
+
+        Assert.Equal(new[] { true, false, false }, tries.Select(q => q.IsOnReward));
+        Assert.True(earned.IsOnReward);
+    }
+}
