@@ -41,8 +41,10 @@ public static class Program
         string line;
         while (!quit && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            // A # begins a comment.
+            int comment = line.IndexOf('#');
+            string[] words = (comment < 0 ? line : line.Substring(0, comment)).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
             {
                 continue;
             }
@@ -81,7 +83,7 @@ public static class Program
                 Tap(Int(words, 1));
                 break;
             case "press":
-                Press(words.Length > 1 ? words[1] : string.Empty);
+                Press(words.Length > 1 ? words[1] : string.Empty, words.Length > 2 ? Int(words, 2) : 1);
                 break;
             case "back":
                 EngineHost.PressBack();
@@ -96,7 +98,7 @@ public static class Program
                 EngineHost.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
                 return;
             default:
-                Console.WriteLine("! commands: show, drag S C R, tap S, press NAME, back, pause, resume, wait SECONDS, quit");
+                Console.WriteLine("! commands: show, drag S C R, tap S, press NAME [N], back, pause, resume, wait SECONDS, quit");
                 return;
         }
         EngineHost.Wait(COMMAND_SECONDS);
@@ -176,14 +178,20 @@ public static class Program
         Touch(finger, false, 1);
     }
 
-    static void Press(string name)
+    /// <summary>
+    /// Taps the centre of the named button or toggle; of several with the name, the nth from the
+    /// top of the screen.
+    /// </summary>
+    static void Press(string name, int nth)
     {
         GameObject layer = TopLayer();
         BoxCollider box = layer == null ? null : layer.GetComponentsInChildren<BoxCollider>()
-            .FirstOrDefault(b => b.enabled && b.name == name && IsButton(b.gameObject));
+            .Where(b => b.enabled && b.name == name && IsButton(b.gameObject))
+            .OrderBy(b => -Math.Round(b.transform.position.y, 1)).ThenBy(b => b.transform.position.x)
+            .Skip(nth - 1).FirstOrDefault();
         if (box == null)
         {
-            throw new InvalidOperationException("no button or toggle " + name + " on the top layer");
+            throw new InvalidOperationException("no button or toggle " + name + (nth > 1 ? " " + nth : string.Empty) + " on the top layer");
         }
         Vector3 at = box.bounds.center;
         Touch(at, true, 1);
@@ -243,24 +251,26 @@ public static class Program
             + (blockJam.trophy.gameObject.activeSelf ? "   trophy" : string.Empty));
         if (blockJam.isTutorialMode)
         {
-            Console.WriteLine("tutorial step " + (blockJam.Tutorial.CurrentStep + 1) + " of " + blockJam.Tutorial.steps.Length);
+            int steps = blockJam.Tutorial.steps.Length;
+            Console.WriteLine("tutorial step " + Math.Min(blockJam.Tutorial.CurrentStep + 1, steps) + " of " + steps);
         }
 
         Board board = blockJam.board;
-        Console.WriteLine("board (# block, * block with a star, . empty, - outside the play area):");
+        Console.WriteLine("board (# block, * block with a star, x grayed, . empty, + hint, - outside the play area):");
         for (int y = board.Height - 1; y >= 0; y--)
         {
             string row = "  " + y + " ";
             for (int x = 0; x < board.Width; x++)
             {
                 BoardTile tile = board.Tiles[y * board.Width + x];
-                row += " " + (!tile.Enable ? "-" : !tile.HasBlock ? "." : tile.HasStar ? "*" : "#");
+                row += " " + (!tile.Enable ? "-" : !tile.HasBlock ? (tile.hint.gameObject.activeSelf ? "+" : ".")
+                    : tile.block.spriteName == "block_gray" ? "x" : tile.HasStar ? "*" : "#");
             }
             Console.WriteLine(row);
         }
         Console.WriteLine("    " + string.Concat(Enumerable.Range(0, board.Width).Select(x => " " + x)));
 
-        Console.WriteLine("tray:");
+        Console.WriteLine("tray (# tile, * tile with a star; first tile x,y from the bottom-left: drag puts it on the cell):");
         for (int slot = 0; slot < 3; slot++)
         {
             Block block = blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED);
@@ -269,13 +279,15 @@ public static class Program
                 Console.WriteLine("  slot " + slot + ": empty");
                 continue;
             }
+            string first = "-";
+            List<string> rows = block.Tiles.Count > 0 ? BlockRows(block, out first) : new List<string>();
             bool dimmed = block.Tiles.Count > 0 && block.Tiles[0].sprite.color.a < 1f;
-            Console.WriteLine("  slot " + slot + ": " + block.Type + " turned " + (int)block.Rotation * 90
+            Console.WriteLine("  slot " + slot + ": " + block.Type + " turned " + (int)block.Rotation * 90 + ", first tile " + first
                 + (dimmed ? ", dimmed" : string.Empty)
                 + (block.IsMagicBlock ? ", magic" : string.Empty)
                 + (block.IsEnabledVideoButton ? ", video button" : string.Empty)
                 + (block.indicator.gameObject.activeSelf || block.indicatorAppear.gameObject.activeSelf ? ", rotate indicator" : string.Empty));
-            foreach (string row in block.Tiles.Count > 0 ? BlockRows(block) : new string[0])
+            foreach (string row in rows)
             {
                 Console.WriteLine("      " + row);
             }
@@ -293,19 +305,22 @@ public static class Program
     }
 
     /// <summary>
-    /// The block's tiles as they lie on the screen, top row first.
+    /// The block's tiles as they lie on the screen, top row first, and where its first tile lies
+    /// from the bottom-left corner.
     /// </summary>
-    static IEnumerable<string> BlockRows(Block block)
+    static List<string> BlockRows(Block block, out string first)
     {
         float gap = BJConst.TILE_GAP * block.transform.lossyScale.x;
-        Vector3 first = block.Tiles[0].transform.position;
+        Vector3 origin = block.Tiles[0].transform.position;
         var cells = block.Tiles.Select(t => new
         {
-            x = Mathf.RoundToInt((t.transform.position.x - first.x) / gap),
-            y = Mathf.RoundToInt((t.transform.position.y - first.y) / gap),
+            x = Mathf.RoundToInt((t.transform.position.x - origin.x) / gap),
+            y = Mathf.RoundToInt((t.transform.position.y - origin.y) / gap),
             star = t.HasStar
         }).ToList();
         int minX = cells.Min(c => c.x), maxX = cells.Max(c => c.x), minY = cells.Min(c => c.y), maxY = cells.Max(c => c.y);
+        first = (-minX) + "," + (-minY);
+        List<string> rows = new List<string>();
         for (int y = maxY; y >= minY; y--)
         {
             string row = string.Empty;
@@ -314,8 +329,9 @@ public static class Program
                 var cell = cells.FirstOrDefault(c => c.x == x && c.y == y);
                 row += cell == null ? " " : cell.star ? "*" : "#";
             }
-            yield return row.TrimEnd();
+            rows.Add(row.TrimEnd());
         }
+        return rows;
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace PriveLio
 {
     /// <summary>
-    /// Settings from the shipped profile.json, and the time of the first run.
+    /// Settings from profile.json beside the program, and the time of the first run.
     /// </summary>
     public static class Profile
     {
@@ -31,11 +31,7 @@ namespace PriveLio
 
         static bool ReadSetting(string name)
         {
-            using (Stream stream = typeof(Profile).Assembly.GetManifestResourceStream("profile.json"))
-            using (StreamReader reader = new StreamReader(stream))
-            {
-                return (bool)JObject.Parse(reader.ReadToEnd())[name];
-            }
+            return (bool)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "profile.json")))[name];
         }
     }
 }

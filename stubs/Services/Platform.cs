@@ -32,7 +32,8 @@ namespace PriveLio
 
         public static void ShowShare(string title, string text, Texture2D image, Action<bool> callback)
         {
-            EngineHost.Log(string.Format("share: {0} | {1} | image {2}x{3}", title, text, image.width, image.height));
+            bool opaque = Array.TrueForAll(image.GetPixels(), pixel => pixel.a >= 1f);
+            EngineHost.Log(string.Format("share: {0} | {1} | image {2}x{3}{4}", title, text, image.width, image.height, opaque ? " opaque" : " see-through"));
             if (callback != null)
             {
                 callback(true);
