@@ -42,24 +42,13 @@ namespace Data
     }
 
     /// <summary>
-    /// The running game's save. A new one means "no saved game": the -1 values and null arrays
-    /// are what PlaySceneHandler.HasSavedGame reads.
+    /// The running game's save: the record's fields and the play counters. A new one means "no saved
+    /// game": the -1 values and null arrays are what PlaySceneHandler.HasSavedGame reads.
     /// </summary>
-    public class InstantSave
+    public class InstantSave : Record
     {
         const int TAG = 0x53494A42;
         const int VERSION = 1;
-
-        public bool enableSound;
-        public int saveCurrentScore = -1;
-        public int[] saveBoardSize;
-        public int[][] saveBoardState;
-        public int[][] saveBlockManagerState;
-        public int saveDrawedBlockCount = -1;
-        public int savePlayedSec = -1;
-        public int saveLastSeed;
-        public int savefirstSeed;
-        public int saveMinLevelRange;
 
         public int starCount;
         public int setNumber;
