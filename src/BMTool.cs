@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -115,7 +114,8 @@ namespace BMCommon
         /// </summary>
         private static Vector2 Normal(int dx, int dy)
         {
-            return new Vector2(Math.Sign(dy), -Math.Sign(dx));
+            Vector2 normal = new Vector2(dy, -dx);
+            return normal / normal.magnitude;
         }
 
         private static bool HasCell(Point[] blocks, int x, int y)
@@ -239,14 +239,13 @@ namespace BMCommon
                     Vector2 next = path[(i + 1) % path.Count];
                     if (i > 0)
                     {
-                        distance += Distance(prev, point);
+                        distance += Vector2.Distance(prev, point);
                     }
 
                     Vector2 normalIn = Outward(prev, point);
                     Vector2 normalOut = Outward(point, next);
                     Vector2 miter = normalIn + normalOut;
-                    float miterLength = (float)Math.Sqrt(miter.x * miter.x + miter.y * miter.y);
-                    miter = miter * (1f / miterLength);
+                    miter = miter * (1f / miter.magnitude);
                     // Longer at a turn so that the line keeps its width along both sides.
                     float scale = 1f / (miter.x * normalIn.x + miter.y * normalIn.y);
 
@@ -287,9 +286,9 @@ namespace BMCommon
                 Vector2 prev = corners[(i + corners.Count - 1) % corners.Count];
                 Vector2 corner = corners[i];
                 Vector2 next = corners[(i + 1) % corners.Count];
-                float lengthIn = Distance(prev, corner);
-                float lengthOut = Distance(corner, next);
-                float r = Math.Min(radius, Math.Min(lengthIn, lengthOut) * 0.5f);
+                float lengthIn = Vector2.Distance(prev, corner);
+                float lengthOut = Vector2.Distance(corner, next);
+                float r = Mathf.Min(radius, Mathf.Min(lengthIn, lengthOut) * 0.5f);
                 if (r <= 0f)
                 {
                     AddPoint(path, corner);
@@ -300,26 +299,26 @@ namespace BMCommon
                 Vector2 dirOut = (next - corner) * (1f / lengthOut);
                 Vector2 from = corner - dirIn * r;
                 Vector2 center = from + dirOut * r;
-                float angleFrom = (float)Math.Atan2(from.y - center.y, from.x - center.x);
+                float angleFrom = Mathf.Atan2(from.y - center.y, from.x - center.x);
                 Vector2 to = corner + dirOut * r;
-                float angleTo = (float)Math.Atan2(to.y - center.y, to.x - center.x);
+                float angleTo = Mathf.Atan2(to.y - center.y, to.x - center.x);
                 float sweep = angleTo - angleFrom;
-                if (sweep > Math.PI)
+                if (sweep > Mathf.PI)
                 {
-                    sweep -= (float)(Math.PI * 2);
+                    sweep -= Mathf.PI * 2f;
                 }
-                else if (sweep < -Math.PI)
+                else if (sweep < -Mathf.PI)
                 {
-                    sweep += (float)(Math.PI * 2);
+                    sweep += Mathf.PI * 2f;
                 }
                 for (int k = 0; k <= ARC_SEGMENTS; k++)
                 {
                     float angle = angleFrom + sweep * k / ARC_SEGMENTS;
-                    AddPoint(path, new Vector2(center.x + r * (float)Math.Cos(angle), center.y + r * (float)Math.Sin(angle)));
+                    AddPoint(path, new Vector2(center.x + r * Mathf.Cos(angle), center.y + r * Mathf.Sin(angle)));
                 }
             }
             // Arcs that meet halfway along a side share that point.
-            if (Distance(path[path.Count - 1], path[0]) < 0.0001f)
+            if (Vector2.Distance(path[path.Count - 1], path[0]) < 0.0001f)
             {
                 path.RemoveAt(path.Count - 1);
             }
@@ -328,7 +327,7 @@ namespace BMCommon
 
         private static void AddPoint(List<Vector2> path, Vector2 point)
         {
-            if (path.Count == 0 || Distance(path[path.Count - 1], point) >= 0.0001f)
+            if (path.Count == 0 || Vector2.Distance(path[path.Count - 1], point) >= 0.0001f)
             {
                 path.Add(point);
             }
@@ -336,15 +335,8 @@ namespace BMCommon
 
         private static Vector2 Outward(Vector2 from, Vector2 to)
         {
-            float length = Distance(from, to);
+            float length = Vector2.Distance(from, to);
             return new Vector2((to.y - from.y) / length, -(to.x - from.x) / length);
-        }
-
-        private static float Distance(Vector2 a, Vector2 b)
-        {
-            float dx = b.x - a.x;
-            float dy = b.y - a.y;
-            return (float)Math.Sqrt(dx * dx + dy * dy);
         }
     }
 }

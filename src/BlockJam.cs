@@ -569,6 +569,7 @@ public class BlockJam : MonoBehaviour
         videoTimer = SHOW_VIDEO_TIME;
 
         SetEnbaleRotateButton(true);
+        rotateButton.GetComponent<tk2dUIToggleButton>().IsOn = false;
         newBestImage.gameObject.SetActive(false);
         PlayerPrefs.SetInt("is_show_magicblock_video", 0);
         CheckExpireTime();
@@ -686,6 +687,7 @@ public class BlockJam : MonoBehaviour
         Fillrate = DataContainer<Data.Root>.Data.instantSaveData.occupied;
         usedRotateCount = DataContainer<Data.Root>.Data.instantSaveData.rotateCount;
         gainedStarCount = DataContainer<Data.Root>.Data.instantSaveData.starCount;
+        DidAchieveHighscore = PlayerPrefs.GetInt("didAchieveHighscore", 0) == 1;
         OnRotateCountChanged(usedRotateCount, gainedStarCount);
 
         GaugeCount = PlayerPrefs.GetInt("ROTATE_GAUGE_KEY", 0);
@@ -1719,6 +1721,9 @@ public class BlockJam : MonoBehaviour
         UpdateScore(CLEAR_BOARD_SCORE);
         AnimateScoreFeedback();
         AnimateWordEffect();
+
+        // The move was saved before the bonus came; the game is saved again with it.
+        Scene.SendMessage<PlaySceneHandler>("SaveGame", null);
     }
 
     private IEnumerator CoNewBestScore()

@@ -33,6 +33,10 @@ public class BlockManager : MonoBehaviour
     private bool isRotateMode;
     private bool isMagicBlockMode;
 
+    // Each slot's turn and tile colour when rotate mode went on.
+    private Block.ROTATION[] rotationsAtRotateMode = new Block.ROTATION[SLOT_COUNT];
+    private Color[] colorsAtRotateMode = new Color[SLOT_COUNT];
+
     public List<Block> Blocks
     {
         get { return blocks; }
@@ -197,13 +201,22 @@ public class BlockManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The rotate toggle's message: on starts rotate mode, off ends it.
+    /// The rotate toggle's message: on starts rotate mode, off ends it and turns back the blocks
+    /// turned since, so that only a placement in rotate mode uses a turn.
     /// </summary>
     private void OnToggleRotate(tk2dUIToggleButton button)
     {
         if (button.IsOn)
         {
             isRotateMode = true;
+            foreach (Block block in blocks)
+            {
+                if (block.State == RECYCLE_STATE.OCCUPIED)
+                {
+                    rotationsAtRotateMode[block.Index] = block.Rotation;
+                    colorsAtRotateMode[block.Index] = block.Tiles[0].sprite.color;
+                }
+            }
             StartIndicator();
             StartIndicatorRing();
             if (OnRotateMode != null)
@@ -215,6 +228,17 @@ public class BlockManager : MonoBehaviour
         {
             isRotateMode = false;
             StopIndicator();
+            foreach (Block block in blocks)
+            {
+                if (block.State == RECYCLE_STATE.OCCUPIED)
+                {
+                    while (block.Rotation != rotationsAtRotateMode[block.Index])
+                    {
+                        block.Rotate(b => { });
+                    }
+                    block.SetTilesColor(colorsAtRotateMode[block.Index]);
+                }
+            }
         }
     }
 

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using UnityEngine;
 
 namespace Data
 {
@@ -22,6 +25,16 @@ namespace Data
         public byte[][] difficulty_special;
 
         public Record record = new Record();
+
+        // An older version kept the record in PlayerPrefs; without that key it stays the empty one.
+        [OnDeserialized]
+        void ReadRecord(StreamingContext context)
+        {
+            if (PlayerPrefs.HasKey("Data.Record"))
+            {
+                record = JsonConvert.DeserializeObject<Record>(PlayerPrefs.GetString("Data.Record"));
+            }
+        }
     }
 
     /// <summary>

@@ -119,16 +119,21 @@ public class PlayTests
     public void AChargedRotateTurnsTheBlockThatFitsOnlyUprightAndIsSpentByPlacingIt()
     {
         string prefs = Saved(OnlyUpright, new[] { T1_1, T3_1, NONE }, 1, 1, "ROTATE_GAUGE_KEY", 6);
-        string[] shows = Host.Start(prefs, "show", "press Rotate", "tap 1", "show", "drag 1 0 2", "show").Split("> show").Skip(1).ToArray();
+        string[] shows = Host.Start(prefs, "show", "press Rotate", "tap 1", "show", "press Rotate", "drag 1 0 2", "show",
+            "press Rotate", "tap 1", "drag 1 0 2", "show").Split("> show").Skip(1).ToArray();
         Assert.Contains("slot 1: T3_1 turned 0, first tile 0,0, dimmed", shows[0]);
         Assert.Contains("rotate ready", shows[0]);
         Assert.Contains("slot 1: T3_1 turned 90", shows[1]);
         Assert.DoesNotContain("dimmed", shows[1]);
         Assert.Contains("rotate on", shows[1]);
-        Assert.Contains("score 3 ", shows[2]);
-        Assert.Contains("  1  # . # . # . # .", shows[2]);
-        Assert.Contains("(stars 0)", shows[2]);
-        Assert.Contains("rotate not charged", shows[2]);
+        // Switching rotate mode off turns the block back: it does not fit, and the charge stays.
+        Assert.Contains("slot 1: T3_1 turned 0, first tile 0,0, dimmed", shows[2]);
+        Assert.Contains("score 0 ", shows[2]);
+        Assert.Contains("rotate ready", shows[2]);
+        Assert.Contains("score 3 ", shows[3]);
+        Assert.Contains("  1  # . # . # . # .", shows[3]);
+        Assert.Contains("(stars 0)", shows[3]);
+        Assert.Contains("rotate not charged", shows[3]);
     }
 
     [Fact]
@@ -147,6 +152,11 @@ public class PlayTests
         // The free rotate costs no stars.
         Assert.Contains("(stars 0)", shows[4]);
         Assert.Contains("rotate not charged", shows[4]);
+
+        // A free rotate left unused at a restart: the new game's toggle is off.
+        Host.Start(Saved(Empty, new[] { T1_1, T1_1, T1_1 }, 6, 1, "TOTAL_USED_ROTATE_COUNT_KEY", 3, "ROTATE_GAUGE_KEY", 6),
+            "press Rotate", "drag 0 0 0", "press Video", "press Watch", "press Pause", "press Restart");
+        Assert.False(Game.Jam.rotateButton.GetComponent<tk2dUIToggleButton>().IsOn);
     }
 
     [Fact]

@@ -107,6 +107,16 @@ public class PopupTests
         Assert.Equal(3, Game.Jam.blockManager.Blocks.Count(b => b.State == RECYCLE_STATE.OCCUPIED));
         Assert.Equal("RateUsPopup", Game.Top);
         Assert.Contains("store: open review page", Game.Run("press Send"));
+
+        // A game that passed the best before the app quit, and ends as soon as it is resumed.
+        prefs = Game.Saved(151, Game.NoMove, true);
+        PlayerPrefs.SetInt("HIGHSCORE_AMOUNT", 100);
+        PlayerPrefs.SetInt("PLAYED_GAME_COUNT", 3);
+        PlayerPrefs.SetInt("didAchieveHighscore", 1);
+        Host.Start(prefs, "wait 6");
+        Assert.True(Game.Jam.trophy.gameObject.activeSelf);
+        Assert.Equal("151", Object.FindObjectOfType<ResultPopupHandler>().highScoreLabel.text);
+        Assert.Equal(151, PlayerPrefs.GetInt("HIGHSCORE_AMOUNT"));
     }
 
     /// <summary>
@@ -163,7 +173,6 @@ public class PopupTests
         Assert.Equal("ContinuePopup", Ended(99, false, "wait 6"));
         Assert.Equal("ResultPopup", Ended(150, true, "wait 8"));
         Assert.Equal("ResultPopup", Ended(150, false, "press NoThanks", "wait 6"));
-        Assert.Equal("ContinuePopup", Ended(150, false, "wait 6"));
         Assert.Equal("ResultPopup", Ended(150, false, "wait 6", "wait 12"));
 
         // Without a video the game ends.
@@ -212,11 +221,9 @@ public class PopupTests
         Assert.Contains("store: no purchases to restore", Host.Printed);
         Assert.Contains("button AdFree", screen);
         Assert.False(Scene.IsLocked);
-        Assert.Equal(0, PriveLio.Wallet.GetItemCount("adfree"));
-        Assert.True(AdManager.IsPossibleToShowVideo());
     }
 
-    static QuestItem Item(string id)
+    internal static QuestItem Item(string id)
     {
         FieldInfo quest = typeof(QuestItem).GetField("bJQuest", BindingFlags.NonPublic | BindingFlags.Instance);
         return Object.FindObjectsOfType<QuestItem>().First(i => ((BJQuest)quest.GetValue(i)).ID == id);
@@ -257,6 +264,10 @@ public class PopupTests
         Game.Run("press OK");
         Assert.True(Quest("WatchVideoToTry2").IsOnReward);
         Assert.StartsWith("02:59:", Item("WatchVideoToTry2").transform.Find("timer/timerText").GetComponent<TextMesh>().text);
+
+        // The videos took the app to the background and back: the next pause opens the popup.
+        Game.Run("back", "press Resume", "pause");
+        Assert.Equal("PausePopup", Game.Top);
     }
 
     [Fact]

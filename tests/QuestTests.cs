@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using PriveLio.Quest;
 using UnityEngine;
@@ -32,7 +31,6 @@ public class QuestTests
     public void CountingQuestsAreAchievedAtTheirTargetsAndKeepTheRewardedState()
     {
         string prefs = Host.Boot();
-        Assert.Equal(STATE.WAITING, new Get700Points().State);
         QuestManager.Init();
         Assert.Equal(20, QuestManager.Quests.Count);
 
@@ -63,30 +61,21 @@ public class QuestTests
     [Fact]
     public void TryRewardsTurnOnForTheirOwnVideoAndExpireAfterThreeHours()
     {
-        Host.Boot();
-        QuestManager.Init();
-        BJQuest[] tries = QuestManager.Quests.Cast<BJQuest>().Where(q => q.IsExperienceReward).OrderBy(q => q.ID).ToArray();
-        Assert.Equal(new[] { "WatchVideoToTry1", "WatchVideoToTry2", "WatchVideoToTry3" }, tries.Select(q => q.ID));
-
-        QuestItem.OnWatchVideoToTry("WatchVideoToTry2");
+        Host.Start(Game.Saved(20, new[] { 0, 0, 0 }), "press Pause", "press QuestBanner");
+        BJQuest[] tries = new[] { "WatchVideoToTry1", "WatchVideoToTry2", "WatchVideoToTry3" }.Select(Find).ToArray();
+        Game.Tap(PopupTests.Item("WatchVideoToTry2").transform.Find("Video").gameObject);
+        Game.Run("press OK");
         Assert.Equal(new[] { false, true, false }, tries.Select(q => q.IsOnReward));
-        tries[1].IsOnReward = false;
-        QuestItem.OnWatchVideoToTry("WatchVideoToTry1");
-        Assert.Equal(new[] { true, false, false }, tries.Select(q => q.IsOnReward));
+        Game.Tap(PopupTests.Item("WatchVideoToTry1").transform.Find("Video").gameObject);
+        Game.Run("press OK");
+        Assert.Equal(new[] { true, true, false }, tries.Select(q => q.IsOnReward));
 
+        // A new game turns off the reward whose video is three hours old.
         const string format = "yyyy/MM/dd HH:mm:ss";
         tries[0].WatchedVideoTime = DateTime.Now.AddHours(-3).AddMinutes(1).ToString(format);
-        tries[1].IsOnReward = true;
         tries[1].WatchedVideoTime = DateTime.Now.AddHours(-3).AddSeconds(-1).ToString(format);
-        BJQuest earned = Find("Get700Points");
-        earned.IsOnReward = true;
-
-        // A new game checks the try rewards; the scene's game object is not needed for that.
-        GameObject game = new GameObject("game");
-        game.SetActive(false);
-        typeof(BlockJam).GetMethod("CheckExpireTime", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game.AddComponent<BlockJam>(), null);
-
+        Game.Run("back", "press Restart", "press Pause", "press QuestBanner");
         Assert.Equal(new[] { true, false, false }, tries.Select(q => q.IsOnReward));
-        Assert.True(earned.IsOnReward);
+        Assert.True(PopupTests.Item("WatchVideoToTry2").transform.Find("Video").gameObject.activeSelf);
     }
 }

@@ -5,6 +5,7 @@ using Data;
 using PriveLio;
 using UnityEngine;
 using Xunit;
+using static BJConst.BLOCK_TYPE;
 using Object = UnityEngine.Object;
 
 public class ServiceTests
@@ -36,6 +37,12 @@ public class ServiceTests
         // Switching the data set leaves the scene: the next entry starts a new game.
         Game.Run("press Pause", "press A");
         Assert.Equal(0, Game.Jam.CurrentScore);
+
+        // The bonus of an emptied board comes after the move is saved, and is saved too.
+        prefs = PlayTests.Saved(PlayTests.Empty.Take(7).Append("#######.").ToArray(), new[] { T1_1, NONE, NONE }, 2);
+        Host.Start(prefs, "drag 0 7 0", "wait 1", "quit");
+        Host.Start(prefs);
+        Assert.Equal(211, Game.Jam.CurrentScore);
     }
 
     [Fact]
@@ -68,18 +75,22 @@ public class ServiceTests
     }
 
     [Fact]
-    public void MigrationReplacesTheSaveOnTheFirstStartOnly()
+    public void MigrationBringsTheOldRecordsGameBackOnTheFirstStartOnly()
     {
-        string prefs = Game.Saved(50, new[] { 0, 0, 0 });
-        string save = PlayerPrefs.GetString("BlockJam_Save");
-        PlayerPrefs.DeleteKey("InstantSaveMigration");
-        Host.Start(prefs);
-        // The old record holds no game.
-        Assert.Equal(0, Game.Jam.CurrentScore);
+        // Row 0 full but column 7; the tray T1_1, T2_1, T2_2.
+        string prefs = Host.Boot();
+        PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
+        PlayerPrefs.SetString("Data.Record", "{\"saveCurrentScore\":57,\"saveBoardSize\":[8,8],\"saveBoardState\":["
+            + string.Join(",", Enumerable.Range(0, 64).Select(i => i < 7 ? "[1,3,1,0]" : "[1,0,0,0]"))
+            + "],\"saveBlockManagerState\":[[0,0],[1,0],[2,0]],\"saveDrawedBlockCount\":0,\"savePlayedSec\":30,\"saveLastSeed\":1}");
+        string screen = Host.Start(prefs, "show", "drag 0 7 0", "wait 1", "quit");
+        Assert.Contains("score 57 ", screen);
+        Assert.Contains("  0  # # # # # # # .", screen);
+        Assert.Contains("slot 2: T2_2", screen);
 
-        PlayerPrefs.SetString("BlockJam_Save", save);
+        // The next start resumes the new score: the old record is not copied again.
         Host.Start(prefs);
-        Assert.Equal(50, Game.Jam.CurrentScore);
+        Assert.Equal(268, Game.Jam.CurrentScore);
     }
 
     static PlaySceneHandler NewGame()
@@ -134,19 +145,18 @@ public class ServiceTests
     [Fact]
     public void SoundIsSilentWhenToggledOffAndCappedPerClip()
     {
-        Host.Start(Game.Saved(20, new[] { 0, 0, 0 }), "press Pause");
+        Host.Start(PlayTests.Saved(PlayTests.OnlyUpright, new[] { T1_1, T3_1, NONE }, 1, 1, "ROTATE_GAUGE_KEY", 6), "press Pause");
         Assert.Contains("sound: bgm", Host.Printed);
         Assert.Contains("sound: button", Host.Printed);
 
         Game.Run("press BGM", "press SFX");
-        Assert.DoesNotContain("sound:", Game.Run("press Resume"));
+        Assert.DoesNotContain("sound:", Game.Run("press Resume", "drag 0 1 0"));
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
 
-        Game.Run("press Pause", "press SFX", "press BGM", "wait 2");
-        foreach (string clip in new[] { "button", "button", "newbest", "newbest" })
-        {
-            BMSoundHelper.Play(clip);
-        }
-        Assert.Equal(new[] { "bgm", "button", "newbest", "newbest" }, Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).OrderBy(n => n));
+        // Rotate mode off turns the block back by three turns at once; the rotate clip has one channel.
+        Game.Run("press Pause", "press SFX", "press BGM", "press Resume", "press Rotate", "tap 1");
+        string printed = Game.Run("press Rotate");
+        Assert.Single(printed.Split('\n'), l => l == "sound: rotate");
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "bgm");
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     // An orthographic camera looking down +z from its position; rotation is not taken into account.
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
-
         public float orthographicSize { get; set; } = 5f;
 
         public float aspect
@@ -99,7 +97,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
         public Material()
         {
@@ -111,7 +108,6 @@ namespace UnityEngine
             {
                 name = source.name;
                 floats = new Dictionary<string, float>(source.floats);
-                offsets = new Dictionary<string, Vector2>(source.offsets);
             }
         }
 
@@ -126,15 +122,9 @@ namespace UnityEngine
             floats[propertyName] = value;
         }
 
-        public Vector2 GetTextureOffset(string propertyName)
-        {
-            Vector2 value;
-            return offsets.TryGetValue(propertyName, out value) ? value : Vector2.zero;
-        }
-
+        // Nothing reads an offset back, so none is kept.
         public void SetTextureOffset(string propertyName, Vector2 offset)
         {
-            offsets[propertyName] = offset;
         }
     }
 
@@ -167,18 +157,6 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        // Bounds follow the vertices at once here.
-        public void RecalculateBounds()
-        {
-        }
-    }
-
-    public enum TextureFormat
-    {
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
     }
 
     public class Texture2D : Object
@@ -190,10 +168,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             pixels = new Color[width * height];
-        }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
-        {
         }
 
         public int width { get; private set; }
@@ -222,16 +196,12 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
@@ -243,13 +213,11 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
 
-        public Vector3 center { get; set; }
-
         public Vector3 size { get; set; } = Vector3.one;
 
         public Bounds bounds
         {
-            get { return EngineHost.ToWorld(transform, new Bounds(center, size)); }
+            get { return EngineHost.ToWorld(transform, new Bounds(Vector3.zero, size)); }
         }
     }
 

@@ -55,7 +55,7 @@ namespace UnityEngine
             mousePressed = backPressed = false;
             mouseTarget = null;
             Input.mousePosition = Vector3.zero;
-            Input.held = Input.down = Input.up = Input.escape = false;
+            Input.held = Input.up = Input.escape = false;
             Input.multiTouchEnabled = true;
             Screen.width = screenWidth;
             Screen.height = screenHeight;
@@ -202,7 +202,7 @@ namespace UnityEngine
                 pendingLevel = null;
                 LoadLevel(level);
             }
-            Input.down = Input.up = Input.escape = false;
+            Input.up = Input.escape = false;
             objects.RemoveAll(go => go.destroyed);
             components.RemoveAll(c => c.destroyed);
         }
@@ -217,7 +217,7 @@ namespace UnityEngine
             Input.mousePosition = mousePosition;
             if (mousePressed && !Input.held)
             {
-                Input.held = Input.down = true;
+                Input.held = true;
                 mouseTarget = HitTest(mousePosition);
                 if (mouseTarget != null)
                 {

@@ -32,10 +32,6 @@ namespace UnityEngine
                 {
                     values[key] = int.Parse(text, CultureInfo.InvariantCulture);
                 }
-                else if (parts[0] == "float")
-                {
-                    values[key] = float.Parse(text, CultureInfo.InvariantCulture);
-                }
                 else
                 {
                     values[key] = text;
@@ -49,12 +45,6 @@ namespace UnityEngine
             return values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object value;
-            return values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             object value;
@@ -62,12 +52,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value)
-        {
-            values[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
         {
             values[key] = value;
             Save();
@@ -90,12 +74,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteAll()
-        {
-            values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             if (path == null)
@@ -105,8 +83,8 @@ namespace UnityEngine
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in values)
             {
-                string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture) : string.Format(CultureInfo.InvariantCulture, "{0}", pair.Value);
+                string type = pair.Value is int ? "int" : "string";
+                string value = string.Format(CultureInfo.InvariantCulture, "{0}", pair.Value);
                 text.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
             }
             File.WriteAllText(path, text.ToString());

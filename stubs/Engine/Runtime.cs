@@ -119,7 +119,6 @@ namespace UnityEngine
     public static class Input
     {
         internal static bool held;
-        internal static bool down;
         internal static bool up;
         internal static bool escape;
 
@@ -135,11 +134,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button)
         {
             return button == 0 && held;
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && down;
         }
 
         public static bool GetMouseButtonUp(int button)

@@ -6,12 +6,8 @@ namespace Holoville.HOTween
 {
     public abstract class ABSTweenComponent
     {
-        internal string id;
-        internal int intId = -1;
-        internal int loops = 1;
-        internal LoopType loopType = LoopType.Restart;
-        internal Action onUpdate;
-        internal Action onComplete;
+        // Ids, loops and callbacks, as the parameters set them.
+        internal readonly ABSTweenParms parms;
         internal float duration;
         internal float elapsed;
         internal bool isPaused = true;
@@ -19,12 +15,17 @@ namespace Holoville.HOTween
 
         public bool isComplete { get; private set; }
 
+        internal ABSTweenComponent(ABSTweenParms tweenParms)
+        {
+            parms = tweenParms;
+        }
+
         /// <summary>
         /// The time of one loop; a tween that loops forever counts one loop where a sequence holds it.
         /// </summary>
         internal float LoopsDuration
         {
-            get { return loops < 0 ? duration : duration * loops; }
+            get { return parms.loops < 0 ? duration : duration * parms.loops; }
         }
 
         public void Play()
@@ -43,9 +44,9 @@ namespace Holoville.HOTween
         /// </summary>
         public void Complete()
         {
-            if (loops >= 0 && !isComplete && !isKilled)
+            if (parms.loops >= 0 && !isComplete && !isKilled)
             {
-                Advance(duration * loops);
+                Advance(duration * parms.loops);
             }
         }
 
@@ -67,10 +68,10 @@ namespace Holoville.HOTween
         /// </summary>
         internal void Advance(float time)
         {
-            bool done = loops >= 0 && time >= duration * loops - 0.0001f;
+            bool done = parms.loops >= 0 && time >= duration * parms.loops - 0.0001f;
             if (done)
             {
-                time = duration * loops;
+                time = duration * parms.loops;
             }
             int oldLoop = LoopOf(elapsed);
             int newLoop = LoopOf(time);
@@ -81,17 +82,17 @@ namespace Holoville.HOTween
             }
             elapsed = time;
             Render(LoopTime(newLoop, time - newLoop * duration));
-            if (onUpdate != null)
+            if (parms.onUpdate != null)
             {
-                onUpdate();
+                parms.onUpdate();
             }
             if (done)
             {
                 isComplete = true;
                 HOTween.Remove(this);
-                if (onComplete != null)
+                if (parms.onComplete != null)
                 {
-                    onComplete();
+                    parms.onComplete();
                 }
             }
         }
@@ -113,12 +114,12 @@ namespace Holoville.HOTween
                 return 0;
             }
             int loop = (int)(time / duration);
-            return loops > 0 ? Math.Min(loop, loops - 1) : loop;
+            return parms.loops > 0 ? Math.Min(loop, parms.loops - 1) : loop;
         }
 
         float LoopTime(int loop, float time)
         {
-            return loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - time : time;
+            return parms.loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - time : time;
         }
 
         internal abstract void Render(float time);

@@ -25,43 +25,22 @@ namespace Holoville.HOTween
 
         public static void Complete()
         {
-            foreach (ABSTweenComponent tween in tweens.ToArray())
-            {
-                tween.Complete();
-            }
+            Each(tween => true, tween => tween.Complete());
         }
 
         public static void Complete(string id)
         {
-            foreach (ABSTweenComponent tween in tweens.ToArray())
-            {
-                if (tween.id == id)
-                {
-                    tween.Complete();
-                }
-            }
+            Each(tween => tween.parms.id == id, tween => tween.Complete());
         }
 
         public static void Complete(int intId)
         {
-            foreach (ABSTweenComponent tween in tweens.ToArray())
-            {
-                if (tween.intId == intId)
-                {
-                    tween.Complete();
-                }
-            }
+            Each(tween => tween.parms.intId == intId, tween => tween.Complete());
         }
 
         public static void Complete(object target)
         {
-            foreach (ABSTweenComponent tween in tweens.ToArray())
-            {
-                if (tween.HasTarget(target))
-                {
-                    tween.Complete();
-                }
-            }
+            Each(tween => tween.HasTarget(target), tween => tween.Complete());
         }
 
         public static void Kill(ABSTweenComponent tween)
@@ -74,11 +53,20 @@ namespace Holoville.HOTween
 
         public static void Kill(string id)
         {
+            Each(tween => tween.parms.id == id, tween => tween.Kill());
+        }
+
+        /// <summary>
+        /// Runs the action on each running tween that matches, over a copy of the list, since the
+        /// action and its callbacks may remove tweens.
+        /// </summary>
+        static void Each(Predicate<ABSTweenComponent> match, Action<ABSTweenComponent> action)
+        {
             foreach (ABSTweenComponent tween in tweens.ToArray())
             {
-                if (tween.id == id)
+                if (match(tween))
                 {
-                    tween.Kill();
+                    action(tween);
                 }
             }
         }

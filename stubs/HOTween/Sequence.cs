@@ -16,13 +16,8 @@ namespace Holoville.HOTween
         /// <summary>
         /// A sequence waits for Play.
         /// </summary>
-        public Sequence(SequenceParms parms)
+        public Sequence(SequenceParms parms) : base(parms)
         {
-            id = parms.id;
-            intId = parms.intId;
-            loops = parms.loops;
-            loopType = parms.loopType;
-            onComplete = parms.onComplete;
             HOTween.Add(this);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the tween library's parameters (Holoville.HOTween.TweenParms, SequenceParms, EaseType, LoopType, PathType, PlugVector3Path).
+// Stand-in for the tween library's parameters (Holoville.HOTween.TweenParms, SequenceParms and their shared base ABSTweenParms, EaseType, LoopType, PathType, PlugVector3Path).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,17 +42,55 @@ namespace Holoville.HOTween
         }
     }
 
-    public class TweenParms
+    /// <summary>
+    /// What the parameters of a tween and of a sequence share, and what the tween or sequence keeps of them.
+    /// </summary>
+    public abstract class ABSTweenParms
     {
-        internal readonly List<KeyValuePair<string, object>> props = new List<KeyValuePair<string, object>>();
-        // A tween without Ease eases out by the square.
-        internal EaseType easeType = EaseType.EaseOutQuad;
         internal string id;
         internal int intId = -1;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Action onUpdate;
         internal Action onComplete;
+    }
+
+    /// <summary>
+    /// The shared setters; each returns the parameters it was called on, so that calls chain.
+    /// </summary>
+    public abstract class ABSTweenParms<T> : ABSTweenParms where T : ABSTweenParms<T>
+    {
+        public T Id(string tweenId)
+        {
+            id = tweenId;
+            return (T)this;
+        }
+
+        public T IntId(int tweenIntId)
+        {
+            intId = tweenIntId;
+            return (T)this;
+        }
+
+        public T Loops(int count, LoopType type = LoopType.Restart)
+        {
+            loops = count;
+            loopType = type;
+            return (T)this;
+        }
+
+        public T OnComplete(Action callback)
+        {
+            onComplete = callback;
+            return (T)this;
+        }
+    }
+
+    public class TweenParms : ABSTweenParms<TweenParms>
+    {
+        internal readonly List<KeyValuePair<string, object>> props = new List<KeyValuePair<string, object>>();
+        // A tween without Ease eases out by the square.
+        internal EaseType easeType = EaseType.EaseOutQuad;
 
         /// <summary>
         /// The end value, or a plugin, for the field or property of that name.
@@ -69,69 +107,14 @@ namespace Holoville.HOTween
             return this;
         }
 
-        public TweenParms Id(string tweenId)
-        {
-            id = tweenId;
-            return this;
-        }
-
-        public TweenParms IntId(int tweenIntId)
-        {
-            intId = tweenIntId;
-            return this;
-        }
-
-        public TweenParms Loops(int count, LoopType type = LoopType.Restart)
-        {
-            loops = count;
-            loopType = type;
-            return this;
-        }
-
         public TweenParms OnUpdate(Action callback)
         {
             onUpdate = callback;
             return this;
         }
-
-        public TweenParms OnComplete(Action callback)
-        {
-            onComplete = callback;
-            return this;
-        }
     }
 
-    public class SequenceParms
+    public class SequenceParms : ABSTweenParms<SequenceParms>
     {
-        internal string id;
-        internal int intId = -1;
-        internal int loops = 1;
-        internal LoopType loopType = LoopType.Restart;
-        internal Action onComplete;
-
-        public SequenceParms Id(string sequenceId)
-        {
-            id = sequenceId;
-            return this;
-        }
-
-        public SequenceParms IntId(int sequenceIntId)
-        {
-            intId = sequenceIntId;
-            return this;
-        }
-
-        public SequenceParms Loops(int count, LoopType type = LoopType.Restart)
-        {
-            loops = count;
-            loopType = type;
-            return this;
-        }
-
-        public SequenceParms OnComplete(Action callback)
-        {
-            onComplete = callback;
-            return this;
-        }
     }
 }

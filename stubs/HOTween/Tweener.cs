@@ -14,17 +14,11 @@ namespace Holoville.HOTween
         readonly List<TweenProp> props = new List<TweenProp>();
         bool started;
 
-        internal Tweener(object tweenTarget, float tweenDuration, TweenParms parms)
+        internal Tweener(object tweenTarget, float tweenDuration, TweenParms parms) : base(parms)
         {
             target = tweenTarget;
             duration = tweenDuration;
             easeType = parms.easeType;
-            id = parms.id;
-            intId = parms.intId;
-            loops = parms.loops;
-            loopType = parms.loopType;
-            onUpdate = parms.onUpdate;
-            onComplete = parms.onComplete;
             foreach (KeyValuePair<string, object> prop in parms.props)
             {
                 props.Add(new TweenProp(tweenTarget, prop.Key, prop.Value));

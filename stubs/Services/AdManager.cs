@@ -1,4 +1,4 @@
-// Stand-in for the ad services (PriveLio.Context.AdManager, AdManagerV3, ResumeAdManager): a video is watched while ads run; a banner while they run.
+// Stand-in for the ad services (PriveLio.Context.AdManager, AdManagerV3, ResumeAdManager): a video is watched while ads run, and takes the app to the background and back; a banner while they run.
 using System;
 using UnityEngine;
 
@@ -39,6 +39,7 @@ namespace PriveLio.Context
 
         /// <summary>
         /// Plays the video to its end and reports it watched; with ads stopped there is none to watch.
+        /// The full-screen video takes the app to the background and back, as on a device.
         /// </summary>
         public static void ShowVideo(string placement, Action<bool> callback, int option = 0)
         {
@@ -52,7 +53,9 @@ namespace PriveLio.Context
             {
                 OnPrevShow(AdManagerV3.AdType.VIDEO);
             }
+            EngineHost.Pause();
             EngineHost.Log("ads: video " + placement + " watched");
+            EngineHost.Resume();
             callback(true);
         }
     }

@@ -11,9 +11,6 @@ public class tk2dUIMask : MonoBehaviour
 
 public class tk2dUIScrollableArea : MonoBehaviour
 {
-    /// <summary>
-    /// Moved up by Value times the length of content that does not fit.
-    /// </summary>
     public GameObject contentContainer;
     float scrollValue;
     float contentLength;
@@ -49,6 +46,9 @@ public class tk2dUIScrollableArea : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Moves the content container up by Value times the length of content that does not fit.
+    /// </summary>
     void Scroll()
     {
         if (contentContainer != null)

@@ -15,7 +15,6 @@ public class tk2dSprite : tk2dBaseSprite
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
-    public Vector2 dimensions { get; set; }
 }
 
 public class tk2dTiledSprite : tk2dBaseSprite

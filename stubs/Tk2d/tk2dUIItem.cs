@@ -16,32 +16,29 @@ public class tk2dUIItem : MonoBehaviour
     {
         if (isPressed && tk2dUIManager.TakesTaps(gameObject))
         {
-            tk2dUIManager.Send(sendMessageTarget, SendMessageOnClickMethodName, this);
+            Click();
         }
         isPressed = false;
+    }
+
+    internal virtual void Click()
+    {
+        tk2dUIManager.Send(sendMessageTarget, SendMessageOnClickMethodName, this);
     }
 }
 
-public class tk2dUIToggleButton : MonoBehaviour
+/// <summary>
+/// A tap flips IsOn, then sends the toggle method to the target.
+/// </summary>
+public class tk2dUIToggleButton : tk2dUIItem
 {
     public bool IsOn;
-    public GameObject sendMessageTarget;
     public string SendMessageOnToggleMethodName = string.Empty;
-    bool isPressed;
 
-    void OnMouseDown()
+    internal override void Click()
     {
-        isPressed = true;
-    }
-
-    void OnMouseUp()
-    {
-        if (isPressed && tk2dUIManager.TakesTaps(gameObject))
-        {
-            IsOn = !IsOn;
-            tk2dUIManager.Send(sendMessageTarget, SendMessageOnToggleMethodName, this);
-        }
-        isPressed = false;
+        IsOn = !IsOn;
+        tk2dUIManager.Send(sendMessageTarget, SendMessageOnToggleMethodName, this);
     }
 }
 
