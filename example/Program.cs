@@ -37,9 +37,8 @@ public static class Program
         EngineHost.LoadLevel("EmptyScene");
         EngineHost.Wait(COMMAND_SECONDS);
 
-        bool quit = false;
-        string line;
-        while (!quit && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        string line = null;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
             // A # begins a comment.
             int comment = line.IndexOf('#');
@@ -49,7 +48,6 @@ public static class Program
                 continue;
             }
             Console.WriteLine("> " + string.Join(" ", words));
-            quit = words[0] == "quit";
             try
             {
                 Run(words);
@@ -58,9 +56,14 @@ public static class Program
             {
                 Console.WriteLine("! " + e.Message);
             }
+            if (words[0] == "quit")
+            {
+                break;
+            }
         }
-        // quit, and the game's own Application.Quit (Quit in the warning popup), end the app.
-        if (quit || EngineHost.QuitRequested)
+        // Left before the end of the input, on quit or on the game's own Application.Quit (Quit in the
+        // warning popup): the app quits. At the end of the input only the program ends.
+        if (line != null)
         {
             EngineHost.Quit();
         }
@@ -123,10 +126,26 @@ public static class Program
         EngineHost.Step(frames);
     }
 
-    static Block SlotBlock(int slot)
+    /// <summary>
+    /// Presses and releases at once.
+    /// </summary>
+    static void Click(Vector3 world)
     {
-        BlockJam blockJam = UnityEngine.Object.FindObjectOfType<BlockJam>();
-        Block block = blockJam == null ? null : blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED && b.gameObject.activeInHierarchy);
+        Touch(world, true, 1);
+        Touch(world, false, 1);
+    }
+
+    /// <summary>
+    /// The block in the tray slot, else null.
+    /// </summary>
+    static Block TrayBlock(BlockJam blockJam, int slot)
+    {
+        return blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED && b.gameObject.activeInHierarchy);
+    }
+
+    static Block SlotBlock(BlockJam blockJam, int slot)
+    {
+        Block block = blockJam == null ? null : TrayBlock(blockJam, slot);
         if (block == null)
         {
             throw new InvalidOperationException("no block in slot " + slot);
@@ -136,9 +155,7 @@ public static class Program
 
     static void Tap(int slot)
     {
-        Vector3 at = SlotBlock(slot).transform.position;
-        Touch(at, true, 1);
-        Touch(at, false, 1);
+        Click(SlotBlock(UnityEngine.Object.FindObjectOfType<BlockJam>(), slot).transform.position);
     }
 
     /// <summary>
@@ -147,8 +164,9 @@ public static class Program
     /// </summary>
     static void Drag(int slot, int column, int row)
     {
-        Block block = SlotBlock(slot);
-        Board board = UnityEngine.Object.FindObjectOfType<BlockJam>().board;
+        BlockJam blockJam = UnityEngine.Object.FindObjectOfType<BlockJam>();
+        Block block = SlotBlock(blockJam, slot);
+        Board board = blockJam.board;
         if (column < 0 || column >= board.Width || row < 0 || row >= board.Height)
         {
             throw new InvalidOperationException("no cell " + column + " " + row);
@@ -187,15 +205,12 @@ public static class Program
         GameObject layer = TopLayer();
         BoxCollider box = layer == null ? null : layer.GetComponentsInChildren<BoxCollider>()
             .Where(b => b.enabled && b.name == name && IsButton(b.gameObject))
-            .OrderBy(b => -Math.Round(b.transform.position.y, 1)).ThenBy(b => b.transform.position.x)
-            .Skip(nth - 1).FirstOrDefault();
+            .TopDown(b => b.transform.position).Skip(nth - 1).FirstOrDefault();
         if (box == null)
         {
             throw new InvalidOperationException("no button or toggle " + name + (nth > 1 ? " " + nth : string.Empty) + " on the top layer");
         }
-        Vector3 at = box.bounds.center;
-        Touch(at, true, 1);
-        Touch(at, false, 1);
+        Click(box.bounds.center);
     }
 
     static bool IsButton(GameObject go)
@@ -273,7 +288,7 @@ public static class Program
         Console.WriteLine("tray (# tile, * tile with a star; first tile x,y from the bottom-left: drag puts it on the cell):");
         for (int slot = 0; slot < 3; slot++)
         {
-            Block block = blockJam.blockManager.Blocks.FirstOrDefault(b => b.Index == slot && b.State == RECYCLE_STATE.OCCUPIED);
+            Block block = TrayBlock(blockJam, slot);
             if (block == null)
             {
                 Console.WriteLine("  slot " + slot + ": empty");
@@ -344,7 +359,7 @@ public static class Program
         {
             GameObject go = t.gameObject;
             string text = Text(go);
-            if (!string.IsNullOrEmpty(text) && !go.name.EndsWith("Shadow"))
+            if (text != null)
             {
                 lines.Add(new KeyValuePair<Vector3, string>(t.position, go.name + " \"" + text + "\""));
             }
@@ -356,22 +371,33 @@ public static class Program
                     + (box.enabled ? string.Empty : " (disabled)")));
             }
         }
-        foreach (KeyValuePair<Vector3, string> line in lines.OrderBy(l => -Math.Round(l.Key.y, 1)).ThenBy(l => l.Key.x))
+        foreach (KeyValuePair<Vector3, string> line in lines.TopDown(l => l.Key))
         {
             Console.WriteLine(indent + line.Value);
         }
     }
 
+    /// <summary>
+    /// The text the object shows, else null; the Shadow copy of a text counts as none.
+    /// </summary>
     static string Text(GameObject go)
     {
         TextMesh mesh = go.GetComponent<TextMesh>();
         TextMeshPro pro = go.GetComponent<TextMeshPro>();
-        return mesh != null ? mesh.text : pro != null ? pro.text : null;
+        string text = go.name.EndsWith("Shadow") ? null : mesh != null ? mesh.text : pro != null ? pro.text : null;
+        return string.IsNullOrEmpty(text) ? null : text;
     }
 
     static IEnumerable<string> Texts(GameObject go)
     {
-        return go.GetComponentsInChildren<Transform>().Where(t => !t.name.EndsWith("Shadow"))
-            .Select(t => Text(t.gameObject)).Where(s => !string.IsNullOrEmpty(s));
+        return go.GetComponentsInChildren<Transform>().Select(t => Text(t.gameObject)).Where(s => s != null);
+    }
+
+    /// <summary>
+    /// From the top of the screen down, and left to right along a row.
+    /// </summary>
+    static IEnumerable<T> TopDown<T>(this IEnumerable<T> items, Func<T, Vector3> position)
+    {
+        return items.OrderBy(i => -Math.Round(position(i).y, 1)).ThenBy(i => position(i).x);
     }
 }

@@ -33,7 +33,7 @@ public static class BMSoundHelper
             PlayerPrefs.Save();
             if (!value)
             {
-                foreach (int channel in new List<int>(bgmSources.Keys))
+                foreach (int channel in bgmSources.Keys)
                 {
                     StopBGM(channel, false, 0f);
                 }
@@ -81,7 +81,7 @@ public static class BMSoundHelper
 
         CheckHost();
         int max;
-        if (maxChannels.TryGetValue(name, out max) && CountPlaying(name) >= max)
+        if (maxChannels.TryGetValue(name, out max) && Playing(name).Count >= max)
         {
             return;
         }
@@ -110,12 +110,9 @@ public static class BMSoundHelper
     public static void Stop(string name)
     {
         CheckHost();
-        foreach (AudioSource source in sfxSources)
+        foreach (AudioSource source in Playing(name))
         {
-            if (source.isPlaying && source.clip.name == name)
-            {
-                source.Stop();
-            }
+            source.Stop();
         }
     }
 
@@ -169,17 +166,9 @@ public static class BMSoundHelper
         HOTween.To(source, fadeSec, parms);
     }
 
-    private static int CountPlaying(string name)
+    private static List<AudioSource> Playing(string name)
     {
-        int count = 0;
-        foreach (AudioSource source in sfxSources)
-        {
-            if (source.isPlaying && source.clip.name == name)
-            {
-                count++;
-            }
-        }
-        return count;
+        return sfxSources.FindAll(s => s.isPlaying && s.clip.name == name);
     }
 
     private static AudioClip GetClip(string name)

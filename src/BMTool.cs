@@ -60,40 +60,22 @@ namespace BMCommon
 
         /// <summary>
         /// The outline of the union of the cells: cell (x, y) is a square of side blockScale centred on
-        /// (x, y) * blockScale. The outline lies border away from the cells (outside, inside or on
-        /// them), has its corners rounded by radius and is drawn as a line of lineWidth.
+        /// (x, y) * blockScale. The outline lies on the cells' edges, has its corners rounded by
+        /// radius and is drawn as a line of lineWidth centred on it.
         /// </summary>
         public static Mesh CreateBoundMeshFromBlocks(Point[] blocks, float blockScale, float border, float radius, float lineWidth, float uvScale, LineOffset borderOffset, LineOffset lineOffset)
         {
-            float shift = 0f;
-            if (borderOffset == LineOffset.Outside)
-            {
-                shift = border;
-            }
-            else if (borderOffset == LineOffset.Inside)
-            {
-                shift = -border;
-            }
-
             List<List<Vector2>> loops = new List<List<Vector2>>();
             foreach (List<Point> outline in GetOutlines(blocks))
             {
                 List<Vector2> corners = new List<Vector2>();
-                for (int i = 0; i < outline.Count; i++)
+                foreach (Point corner in outline)
                 {
-                    Point prev = outline[(i + outline.Count - 1) % outline.Count];
-                    Point corner = outline[i];
-                    Point next = outline[(i + 1) % outline.Count];
-                    // Right angles only, so the two outward normals add up to the corner's offset.
-                    Vector2 normalIn = Normal(corner.x - prev.x, corner.y - prev.y);
-                    Vector2 normalOut = Normal(next.x - corner.x, next.y - corner.y);
-                    corners.Add(new Vector2(
-                        (corner.x - 0.5f) * blockScale + (normalIn.x + normalOut.x) * shift,
-                        (corner.y - 0.5f) * blockScale + (normalIn.y + normalOut.y) * shift));
+                    corners.Add(new Vector2((corner.x - 0.5f) * blockScale, (corner.y - 0.5f) * blockScale));
                 }
                 loops.Add(corners);
             }
-            return CreateLineMesh(loops, radius, lineWidth, uvScale, lineOffset);
+            return CreateLineMesh(loops, radius, lineWidth, uvScale);
         }
 
         public static Mesh CreateBoundMeshFromRect(Rect rect, float lineWidth, float radius, float uvScale, LineOffset lineOffset)
@@ -106,16 +88,7 @@ namespace BMCommon
 
             List<List<Vector2>> loops = new List<List<Vector2>>();
             loops.Add(corners);
-            return CreateLineMesh(loops, radius, lineWidth, uvScale, lineOffset);
-        }
-
-        /// <summary>
-        /// The outward normal of an axis step along a counter-clockwise outline.
-        /// </summary>
-        private static Vector2 Normal(int dx, int dy)
-        {
-            Vector2 normal = new Vector2(dy, -dx);
-            return normal / normal.magnitude;
+            return CreateLineMesh(loops, radius, lineWidth, uvScale);
         }
 
         private static bool HasCell(Point[] blocks, int x, int y)
@@ -209,20 +182,9 @@ namespace BMCommon
         /// A strip of quads along each closed loop, its corners rounded; u runs along the line
         /// (uvScale repeats a unit) and v across it.
         /// </summary>
-        private static Mesh CreateLineMesh(List<List<Vector2>> loops, float radius, float lineWidth, float uvScale, LineOffset lineOffset)
+        private static Mesh CreateLineMesh(List<List<Vector2>> loops, float radius, float lineWidth, float uvScale)
         {
-            float widthOut = lineWidth * 0.5f;
-            float widthIn = lineWidth * 0.5f;
-            if (lineOffset == LineOffset.Inside)
-            {
-                widthOut = 0f;
-                widthIn = lineWidth;
-            }
-            else if (lineOffset == LineOffset.Outside)
-            {
-                widthOut = lineWidth;
-                widthIn = 0f;
-            }
+            float halfWidth = lineWidth * 0.5f;
 
             List<Vector3> vertices = new List<Vector3>();
             List<Vector2> uvs = new List<Vector2>();
@@ -250,8 +212,8 @@ namespace BMCommon
                     float scale = 1f / (miter.x * normalIn.x + miter.y * normalIn.y);
 
                     int first = vertices.Count;
-                    vertices.Add(new Vector3(point.x - miter.x * widthIn * scale, point.y - miter.y * widthIn * scale, 0f));
-                    vertices.Add(new Vector3(point.x + miter.x * widthOut * scale, point.y + miter.y * widthOut * scale, 0f));
+                    vertices.Add(new Vector3(point.x - miter.x * halfWidth * scale, point.y - miter.y * halfWidth * scale, 0f));
+                    vertices.Add(new Vector3(point.x + miter.x * halfWidth * scale, point.y + miter.y * halfWidth * scale, 0f));
                     uvs.Add(new Vector2(distance * uvScale, 0f));
                     uvs.Add(new Vector2(distance * uvScale, 1f));
 

@@ -687,7 +687,7 @@ public class BlockJam : MonoBehaviour
         Fillrate = DataContainer<Data.Root>.Data.instantSaveData.occupied;
         usedRotateCount = DataContainer<Data.Root>.Data.instantSaveData.rotateCount;
         gainedStarCount = DataContainer<Data.Root>.Data.instantSaveData.starCount;
-        DidAchieveHighscore = PlayerPrefs.GetInt("didAchieveHighscore", 0) == 1;
+        didAchieveHighscore = PlayerPrefs.GetInt("didAchieveHighscore", 0) == 1;
         OnRotateCountChanged(usedRotateCount, gainedStarCount);
 
         GaugeCount = PlayerPrefs.GetInt("ROTATE_GAUGE_KEY", 0);

@@ -161,34 +161,25 @@ public class BlockManager : MonoBehaviour
 
     public void StartIndicator()
     {
-        foreach (Block block in blocks)
+        foreach (Block block in Occupied())
         {
-            if (block.State == RECYCLE_STATE.OCCUPIED)
-            {
-                block.AnimateIndicator();
-            }
+            block.AnimateIndicator();
         }
     }
 
     public void StopIndicator()
     {
-        foreach (Block block in blocks)
+        foreach (Block block in Occupied())
         {
-            if (block.State == RECYCLE_STATE.OCCUPIED)
-            {
-                block.StopAnimationIndicator();
-            }
+            block.StopAnimationIndicator();
         }
     }
 
     public void StartIndicatorRing()
     {
-        foreach (Block block in blocks)
+        foreach (Block block in Occupied())
         {
-            if (block.State == RECYCLE_STATE.OCCUPIED)
-            {
-                block.PlayIndicatorRing();
-            }
+            block.PlayIndicatorRing();
         }
     }
 
@@ -209,13 +200,10 @@ public class BlockManager : MonoBehaviour
         if (button.IsOn)
         {
             isRotateMode = true;
-            foreach (Block block in blocks)
+            foreach (Block block in Occupied())
             {
-                if (block.State == RECYCLE_STATE.OCCUPIED)
-                {
-                    rotationsAtRotateMode[block.Index] = block.Rotation;
-                    colorsAtRotateMode[block.Index] = block.Tiles[0].sprite.color;
-                }
+                rotationsAtRotateMode[block.Index] = block.Rotation;
+                colorsAtRotateMode[block.Index] = block.Tiles[0].sprite.color;
             }
             StartIndicator();
             StartIndicatorRing();
@@ -227,18 +215,16 @@ public class BlockManager : MonoBehaviour
         else
         {
             isRotateMode = false;
-            StopIndicator();
-            foreach (Block block in blocks)
+            foreach (Block block in Occupied())
             {
-                if (block.State == RECYCLE_STATE.OCCUPIED)
+                while (block.Rotation != rotationsAtRotateMode[block.Index])
                 {
-                    while (block.Rotation != rotationsAtRotateMode[block.Index])
-                    {
-                        block.Rotate(b => { });
-                    }
-                    block.SetTilesColor(colorsAtRotateMode[block.Index]);
+                    block.Rotate(b => { });
                 }
+                block.SetTilesColor(colorsAtRotateMode[block.Index]);
             }
+            // After the turns: finishing a tap's turn early restarts the indicator.
+            StopIndicator();
         }
     }
 
@@ -273,7 +259,6 @@ public class BlockManager : MonoBehaviour
         block.transform.position = slots[slot].position;
         block.transform.localRotation = Quaternion.identity;
         block.transform.localScale = BJConst.BLOCK_GEN_SIZE;
-        block.SetTilesColor(Color.white);
         block.SetEnableCollider(true);
     }
 
@@ -282,13 +267,15 @@ public class BlockManager : MonoBehaviour
     /// </summary>
     private void AbandonBlocks()
     {
-        foreach (Block block in blocks)
+        foreach (Block block in Occupied())
         {
-            if (block.State == RECYCLE_STATE.OCCUPIED)
-            {
-                block.Abandon();
-            }
+            block.Abandon();
         }
         blocks.Clear();
+    }
+
+    private IEnumerable<Block> Occupied()
+    {
+        return blocks.FindAll(b => b.State == RECYCLE_STATE.OCCUPIED);
     }
 }

@@ -132,7 +132,7 @@ public class BoardTile : tk2dUIItem
     public void ShowShadow(Block _block)
     {
         hasShadow = true;
-        shadow.spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_block.Type]);
+        shadow.spriteName = SpriteName(_block.Type);
         shadow.color = new Color(1f, 1f, 1f, 0.5f);
         shadow.gameObject.SetActive(true);
     }
@@ -150,12 +150,12 @@ public class BoardTile : tk2dUIItem
 
     public void HighlightBlock(Block _block)
     {
-        block.spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_block.Type]);
+        block.spriteName = SpriteName(_block.Type);
     }
 
     public void ClearHighlightBlock()
     {
-        block.spriteName = string.Format("block_{0}", BJConst.COLOR[(int)blockType]);
+        block.spriteName = SpriteName(blockType);
     }
 
     public void ShowHint()
@@ -206,10 +206,15 @@ public class BoardTile : tk2dUIItem
 
     private void SetBlockSprite()
     {
-        block.spriteName = string.Format("block_{0}", BJConst.COLOR[(int)blockType]);
+        ClearHighlightBlock();
         block.color = Color.white;
         block.transform.localScale = Vector3.one;
         block.gameObject.SetActive(hasBlock);
+    }
+
+    private static string SpriteName(BJConst.BLOCK_TYPE type)
+    {
+        return string.Format("block_{0}", BJConst.COLOR[(int)type]);
     }
 
     private string TweenId(string part)

@@ -1,12 +1,10 @@
 namespace BMCommon
 {
     /// <summary>
-    /// Where a line of some width lies against the path it follows.
+    /// Where a line of some width lies against the path it follows: centred on it.
     /// </summary>
     public enum LineOffset
     {
-        Inside,
-        Centered,
-        Outside
+        Centered
     }
 }

@@ -13,8 +13,10 @@ namespace PriveLio
     {
         const string INSTALL_TIME_KEY = "Profile.InstallTime";
 
-        public static bool IsEnableCheat = ReadSetting("IsEnableCheat");
-        public static bool IsAdTest = ReadSetting("IsAdTest");
+        static readonly JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "profile.json")));
+
+        public static bool IsEnableCheat = (bool)settings["IsEnableCheat"];
+        public static bool IsAdTest = (bool)settings["IsAdTest"];
 
         public static DateTime InstallTime
         {
@@ -27,11 +29,6 @@ namespace PriveLio
                 }
                 return DateTime.Parse(PlayerPrefs.GetString(INSTALL_TIME_KEY), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
-        }
-
-        static bool ReadSetting(string name)
-        {
-            return (bool)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "profile.json")))[name];
         }
     }
 }

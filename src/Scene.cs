@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public interface IHandlerBase
@@ -252,19 +251,15 @@ public class Scene : SingletonMonoBehaviour<Scene>
     }
 
     /// <summary>
-    /// Calls the method on the live T, without an argument when it takes none and arg is null.
+    /// Sends the message to the live T's object.
     /// </summary>
     public static void SendMessage<T>(string method, object arg) where T : MonoBehaviour
     {
         T target = FindObjectOfType<T>();
-        if (target == null)
+        if (target != null)
         {
-            return;
+            target.gameObject.SendMessage(method, arg);
         }
-
-        MethodInfo info = typeof(T).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        bool noArgument = info.GetParameters().Length == 0 && arg == null;
-        info.Invoke(target, noArgument ? null : new object[] { arg });
     }
 
     public static Bounds GetBound(GameObject go)

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 using static BJConst.BLOCK_TYPE;
 using static PlayTests;
@@ -49,7 +48,7 @@ public class BoardRuleTests
         Assert.Contains("score 34 ", screen);
         Assert.Contains("(stars 1)", screen);
         // Every star counted has landed.
-        Assert.Equal(0, Object.FindObjectOfType<BlockJam>().board.StarAnimCount);
+        Assert.Equal(0, Game.Jam.board.StarAnimCount);
         Assert.Contains("  7  . . . . . . . .", screen);
         Assert.Contains("  1  . . . . . . . .", screen);
         Assert.Contains("  0  # . # . . . . .", screen);
@@ -60,8 +59,7 @@ public class BoardRuleTests
     {
         string prefs = Saved(new[] { "........", "........", "........", "........", "........", "........", "*######.", "*######." },
             new[] { T1_1, T1_1, T1_1 }, 0, 1, "ROTATE_GAUGE_KEY", 5);
-        string[] shows = Host.Start(prefs, "show", "drag 0 7 0", "wait 1", "show", "drag 1 7 1", "wait 1", "show", "press Rotate", "drag 2 3 3", "show")
-            .Split("> show").Skip(1).ToArray();
+        string[] shows = Shows(Host.Start(prefs, "show", "drag 0 7 0", "wait 1", "show", "drag 1 7 1", "wait 1", "show", "press Rotate", "drag 2 3 3", "show"));
         Assert.Contains("gauge 83% (stars 5)   badge off   rotate not charged", shows[0]);
         Assert.Contains("gauge 100% (stars 6)   badge off   rotate ready", shows[1]);
         Assert.Contains("gauge 16% (stars 7)   badge 1   rotate ready", shows[2]);
@@ -86,7 +84,7 @@ public class BoardRuleTests
         {
             string[] board = rows.Select((r, i) => i < c.filled ? r : "........").ToArray();
             Host.Start(Saved(board, new[] { T1_1, NONE, NONE }, c.placed, 1, "PLAYED_GAME_COUNT", c.games), "drag 0 7 0");
-            BlockJam game = Object.FindObjectOfType<BlockJam>();
+            BlockJam game = Game.Jam;
             Assert.Equal(c.difficulty, game.CurrentDifficulty);
             Assert.Equal(c.placed / 3 + 2, game.SetNumber);
             if (c.placed > 5 || c.games > 0)

@@ -11,6 +11,9 @@ static class Host
     /// <summary>What the stand-ins printed during the last Start.</summary>
     public static string Printed;
 
+    /// <summary>The start's Run, which plays one command.</summary>
+    static readonly MethodInfo ProgramRun = typeof(Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+
     /// <summary>
     /// Boots the engine with PlayerPrefs in the file given, else in a new temporary one; returns the file.
     /// A device runs one boot a process: the handlers that the game's statics still hold from an earlier
@@ -31,25 +34,50 @@ static class Host
     public static string Start(string prefsPath, params string[] commands)
     {
         TextReader input = Console.In;
-        TextWriter output = Console.Out, errors = Console.Error;
+        TextWriter output = Console.Out;
         var screen = new StringWriter();
-        var printed = new StringWriter();
         DropStaticHandlers();
         Console.SetIn(new StringReader(string.Join("\n", commands)));
         Console.SetOut(screen);
-        Console.SetError(printed);
         try
         {
-            Program.Main(new[] { "--prefs", prefsPath });
+            Printed = Errors(() => Program.Main(new[] { "--prefs", prefsPath }));
         }
         finally
         {
             Console.SetIn(input);
             Console.SetOut(output);
+        }
+        return screen.ToString();
+    }
+
+    /// <summary>Runs commands of the start on the live game; returns what the stand-ins printed.</summary>
+    public static string Run(params string[] commands)
+    {
+        return Errors(() =>
+        {
+            foreach (string command in commands)
+            {
+                ProgramRun.Invoke(null, new object[] { command.Split(' ') });
+            }
+        });
+    }
+
+    /// <summary>Runs the action; returns what it printed to standard error.</summary>
+    static string Errors(Action action)
+    {
+        TextWriter errors = Console.Error;
+        var printed = new StringWriter();
+        Console.SetError(printed);
+        try
+        {
+            action();
+        }
+        finally
+        {
             Console.SetError(errors);
         }
-        Printed = printed.ToString();
-        return screen.ToString();
+        return printed.ToString();
     }
 
     static void DropStaticHandlers()

@@ -18,25 +18,22 @@ public class PlayTests
     /// </summary>
     internal static string Saved(string[] rows, BJConst.BLOCK_TYPE[] tray, int placed = 0, int seed = 1, params object[] prefs)
     {
-        string path = Host.Boot();
-        PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
-        PlayerPrefs.SetString("InstantSaveMigration", "true");
-        for (int i = 0; i < prefs.Length; i += 2)
-        {
-            PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
-        }
         int[][] board = new int[64][];
         for (int i = 0; i < 64; i++)
         {
             char c = rows[7 - i / 8][i % 8];
             board[i] = new[] { c == '-' ? 2 : 1, 0, c == '#' || c == '*' ? 1 : 0, c == '*' ? 1 : 0 };
         }
-        SaveInstantData.SerializeGame(new InstantSave
+        string path = Game.Saved(new InstantSave
         {
             saveCurrentScore = 0, saveDrawedBlockCount = 0, savePlayedSec = 0, saveBoardSize = new[] { 8, 8 },
             saveBoardState = board, saveBlockManagerState = tray.Select(t => new[] { (int)t, 0 }).ToArray(),
             saveLastSeed = seed, placedBlockCount = placed, setNumber = placed / 3 + 1
         });
+        for (int i = 0; i < prefs.Length; i += 2)
+        {
+            PlayerPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
+        }
         return path;
     }
 
@@ -46,6 +43,14 @@ public class PlayTests
     internal static string Last(string screen)
     {
         return screen.Substring(screen.LastIndexOf("> show"));
+    }
+
+    /// <summary>
+    /// What each show printed, in order.
+    /// </summary>
+    internal static string[] Shows(string screen)
+    {
+        return screen.Split("> show").Skip(1).ToArray();
     }
 
     static string[] Lines(string screen, string prefix)
@@ -58,7 +63,7 @@ public class PlayTests
     {
         string prefs = Host.Boot();
         PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
-        string[] shows = Host.Start(prefs, "show", "drag 0 3 3", "show").Split("> show").Skip(1).ToArray();
+        string[] shows = Shows(Host.Start(prefs, "show", "drag 0 3 3", "show"));
         Assert.DoesNotContain("tutorial", shows[0]);
         Assert.Contains("  0  . . . . . . . .", shows[0]);
         Assert.Equal(3, Lines(shows[0], "slot").Count(l => !l.Contains("empty")));
@@ -80,7 +85,7 @@ public class PlayTests
     {
         string screen = Host.Start(Host.Boot(), "drag 1 5 4", "wait 3", "show", "drag 1 6 3", "wait 3", "show",
             "drag 1 3 3", "wait 3", "show", "drag 1 3 3", "wait 3", "show");
-        string[] steps = screen.Split("> show").Skip(1).ToArray();
+        string[] steps = Shows(screen);
         Assert.Contains("score 11 ", steps[0]);
         Assert.Contains("score 43 ", steps[1]);
         Assert.Contains("score 106 ", steps[2]);
@@ -101,7 +106,7 @@ public class PlayTests
         string prefs = Saved(new[] { "........", "........", "........", "........", "........", "........", "........", "*######." },
             new[] { T1_1, T2_1, T9_1 });
         string screen = Host.Start(prefs, "drag 0 0 0", "drag 2 7 0", "show", "drag 0 7 0", "show", "drag 1 6 6", "drag 2 0 0", "show");
-        string[] shows = screen.Split("> show").Skip(1).ToArray();
+        string[] shows = Shows(screen);
         // A drop on a taken tile and one off the board snap back.
         Assert.Contains("score 0 ", shows[0]);
         Assert.Contains("slot 0: T1_1", shows[0]);
@@ -119,8 +124,8 @@ public class PlayTests
     public void AChargedRotateTurnsTheBlockThatFitsOnlyUprightAndIsSpentByPlacingIt()
     {
         string prefs = Saved(OnlyUpright, new[] { T1_1, T3_1, NONE }, 1, 1, "ROTATE_GAUGE_KEY", 6);
-        string[] shows = Host.Start(prefs, "show", "press Rotate", "tap 1", "show", "press Rotate", "drag 1 0 2", "show",
-            "press Rotate", "tap 1", "drag 1 0 2", "show").Split("> show").Skip(1).ToArray();
+        string[] shows = Shows(Host.Start(prefs, "show", "press Rotate", "tap 1", "show", "press Rotate", "drag 1 0 2", "show",
+            "press Rotate", "tap 1", "drag 1 0 2", "show"));
         Assert.Contains("slot 1: T3_1 turned 0, first tile 0,0, dimmed", shows[0]);
         Assert.Contains("rotate ready", shows[0]);
         Assert.Contains("slot 1: T3_1 turned 90", shows[1]);
@@ -140,9 +145,12 @@ public class PlayTests
     public void RotateVideoExplainsOnceThenGivesAFreeRotate()
     {
         // Three rotates used in finished games, the third set, a charge that the first placement spends.
-        string prefs = Saved(Empty, new[] { T1_1, T1_1, T1_1 }, 6, 1, "TOTAL_USED_ROTATE_COUNT_KEY", 3, "ROTATE_GAUGE_KEY", 6);
-        string[] shows = Host.Start(prefs, "show", "press Rotate", "drag 0 0 0", "show", "press Video", "show",
-            "press Watch", "show", "drag 1 7 7", "show").Split("> show").Skip(1).ToArray();
+        string ThirdSet()
+        {
+            return Saved(Empty, new[] { T1_1, T1_1, T1_1 }, 6, 1, "TOTAL_USED_ROTATE_COUNT_KEY", 3, "ROTATE_GAUGE_KEY", 6);
+        }
+        string[] shows = Shows(Host.Start(ThirdSet(), "show", "press Rotate", "drag 0 0 0", "show", "press Video", "show",
+            "press Watch", "show", "drag 1 7 7", "show"));
         Assert.Contains("rotate video hidden", shows[0]);
         Assert.Contains("rotate not charged", shows[1]);
         Assert.Contains("rotate video shown", shows[1]);
@@ -154,8 +162,7 @@ public class PlayTests
         Assert.Contains("rotate not charged", shows[4]);
 
         // A free rotate left unused at a restart: the new game's toggle is off.
-        Host.Start(Saved(Empty, new[] { T1_1, T1_1, T1_1 }, 6, 1, "TOTAL_USED_ROTATE_COUNT_KEY", 3, "ROTATE_GAUGE_KEY", 6),
-            "press Rotate", "drag 0 0 0", "press Video", "press Watch", "press Pause", "press Restart");
+        Host.Start(ThirdSet(), "press Rotate", "drag 0 0 0", "press Video", "press Watch", "press Pause", "press Restart");
         Assert.False(Game.Jam.rotateButton.GetComponent<tk2dUIToggleButton>().IsOn);
     }
 
@@ -163,8 +170,7 @@ public class PlayTests
     public void ThreeByThreeThatFitsNowhereBecomesAMagicBlockThatRemovesTheTilesUnderIt()
     {
         string prefs = Saved(OnlyUpright, new[] { T9_1, T1_1, NONE }, 1);
-        string[] shows = Host.Start(prefs, "show", "tap 0", "show", "press Watch", "show", "drag 0 3 3", "show")
-            .Split("> show").Skip(1).ToArray();
+        string[] shows = Shows(Host.Start(prefs, "show", "tap 0", "show", "press Watch", "show", "drag 0 3 3", "show"));
         Assert.Contains("slot 0: T9_1 turned 0, first tile 0,0, dimmed", shows[0]);
         Assert.Contains("slot 0: T9_1 turned 0, first tile 0,0, dimmed, video button", shows[1]);
         Assert.Contains("popups: MagicBlockPopup", shows[1]);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Data;
@@ -10,11 +8,11 @@ using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
-/// Sets up a saved game that the start restores, and drives the live game with the start's commands.
+/// Sets up a saved game that the start restores, and finds and taps parts of the live game.
 /// </summary>
 static class Game
 {
-    /// <summary>Only the 1-tile block fits (in cell 0 0), and it clears no line.</summary>
+    /// <summary>Only the 1-tile block fits, on any free cell, and it clears no line.</summary>
     public static readonly int[] OneMove = { 0, 2, 2 };
     /// <summary>Nothing fits: the game is over as soon as it is restored.</summary>
     public static readonly int[] NoMove = { 1, 2, 37 };
@@ -26,39 +24,30 @@ static class Game
     /// </summary>
     public static string Saved(int score, int[] tray, bool continued = false)
     {
-        string prefs = Host.Boot();
-        PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
-        PlayerPrefs.SetString("InstantSaveMigration", "true");
-        SaveInstantData.SerializeGame(new InstantSave
+        return Saved(new InstantSave
         {
             saveCurrentScore = score, saveBoardSize = new[] { 8, 8 }, saveDrawedBlockCount = 0, savePlayedSec = 30, setNumber = 1, didContinued = continued,
             saveBoardState = Enumerable.Range(0, 64).Select(i => (i / 8 + i % 8) % 2 == 0 ? new[] { 1, 0, 0, 0 } : new[] { 1, 3, 1, 0 }).ToArray(),
             saveBlockManagerState = tray.Select(t => new[] { t, 0 }).ToArray()
         });
+    }
+
+    /// <summary>
+    /// Boots on a new PlayerPrefs file holding the game given, after the tutorial; returns the file.
+    /// </summary>
+    public static string Saved(InstantSave game)
+    {
+        string prefs = Host.Boot();
+        PlayerPrefs.SetInt("FINISH_TUTORIAL", 1);
+        PlayerPrefs.SetString("InstantSaveMigration", "true");
+        SaveInstantData.SerializeGame(game);
         return prefs;
     }
 
-    /// <summary>Runs commands of the start on the live game; returns what the stand-ins printed.</summary>
-    public static string Run(params string[] commands)
-    {
-        TextWriter errors = Console.Error;
-        StringWriter printed = new StringWriter();
-        Console.SetError(printed);
-        try
-        {
-            foreach (string command in commands)
-            {
-                typeof(Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { command.Split(' ') });
-            }
-        }
-        finally
-        {
-            Console.SetError(errors);
-        }
-        return printed.ToString();
-    }
-
-    /// <summary>Taps a button that the start's press cannot tell from others of its name.</summary>
+    /// <summary>
+    /// Taps the button given, found through what holds it (a quest item's Video), where the start's
+    /// press NAME N would need its place among the buttons of that name.
+    /// </summary>
     public static void Tap(GameObject button)
     {
         Vector3 at = Camera.main.WorldToScreenPoint(button.GetComponent<BoxCollider>().bounds.center);
@@ -66,6 +55,19 @@ static class Game
         EngineHost.Step(2);
         EngineHost.SetMouse(at, false);
         EngineHost.Step(30);
+    }
+
+    /// <summary>The item of the quest in the open quest list.</summary>
+    public static QuestItem Item(string id)
+    {
+        FieldInfo quest = typeof(QuestItem).GetField("bJQuest", BindingFlags.NonPublic | BindingFlags.Instance);
+        return Object.FindObjectsOfType<QuestItem>().First(i => ((BJQuest)quest.GetValue(i)).ID == id);
+    }
+
+    /// <summary>The quest of the ID.</summary>
+    public static BJQuest Quest(string id)
+    {
+        return (BJQuest)QuestManager.Quests.Single(q => q.ID == id);
     }
 
     public static BlockJam Jam
@@ -100,13 +102,13 @@ public class PopupTests
         Assert.Contains("sign-in: score 51 reported to com.privelio.ap.blockpuzzlestarfinder.highscore", Host.Printed);
 
         // The fourth game on a new best brings the rate popup once the result closes; RATE opens the store.
-        Game.Run("press Retry");
+        Host.Run("press Retry");
         Assert.Equal(BlockJam.GAME_STATE.PLAY, Game.Jam.GameState);
         Assert.Equal(0, Game.Jam.CurrentScore);
         Assert.DoesNotContain(Game.Jam.board.Tiles, t => t.HasBlock);
         Assert.Equal(3, Game.Jam.blockManager.Blocks.Count(b => b.State == RECYCLE_STATE.OCCUPIED));
         Assert.Equal("RateUsPopup", Game.Top);
-        Assert.Contains("store: open review page", Game.Run("press Send"));
+        Assert.Contains("store: open review page", Host.Run("press Send"));
 
         // A game that passed the best before the app quit, and ends as soon as it is resumed.
         prefs = Game.Saved(151, Game.NoMove, true);
@@ -156,7 +158,7 @@ public class PopupTests
         Assert.Contains("popups: ContinuePopup", screen);
         Assert.Contains("score \"151\"", screen);
 
-        string printed = Game.Run("press PlayOn");
+        string printed = Host.Run("press PlayOn");
         Assert.Contains("VideoAds Receive Continue", printed);
         Assert.Equal(BlockJam.GAME_STATE.PLAY, Game.Jam.GameState);
         Assert.Null(Game.Top);
@@ -178,7 +180,7 @@ public class PopupTests
         // Without a video the game ends.
         Host.Start(Game.Saved(150, Game.OneMove));
         AdManager.Stop();
-        Assert.Contains("VideoAds RequestFail Continue", Game.Run("drag 0 0 0", "wait 6"));
+        Assert.Contains("VideoAds RequestFail Continue", Host.Run("drag 0 0 0", "wait 6"));
         Assert.Equal("ResultPopup", Game.Top);
     }
 
@@ -206,7 +208,7 @@ public class PopupTests
         Assert.DoesNotContain("PrivacyNotice", screen);
 
         // The data set switch reloads the play scene with the other set.
-        Game.Run("press C");
+        Host.Run("press C");
         Assert.Equal("C", DataContainer<Root>.GetPostfix());
         Assert.Equal("C", PlayerPrefs.GetString("DataSet_1.0.17"));
         Assert.Null(Game.Top);
@@ -223,17 +225,6 @@ public class PopupTests
         Assert.False(Scene.IsLocked);
     }
 
-    internal static QuestItem Item(string id)
-    {
-        FieldInfo quest = typeof(QuestItem).GetField("bJQuest", BindingFlags.NonPublic | BindingFlags.Instance);
-        return Object.FindObjectsOfType<QuestItem>().First(i => ((BJQuest)quest.GetValue(i)).ID == id);
-    }
-
-    static BJQuest Quest(string id)
-    {
-        return (BJQuest)QuestManager.Quests.Single(q => q.ID == id);
-    }
-
     [Fact]
     public void QuestsSlideABannerInAndAreGotUsedWatchedAndTriedFromThePopup()
     {
@@ -242,31 +233,31 @@ public class PopupTests
         PlayerPrefs.SetInt("ACHIEVED_AMOUNT", 500);
         string screen = Host.Start(prefs, "drag 0 0 0", "show", "press Pause", "press QuestBanner", "show");
         Assert.Contains("quest banner: Rookie", screen);
-        Assert.Equal(STATE.ACHIEVED, Quest("Get700Points").State);
+        Assert.Equal(STATE.ACHIEVED, Game.Quest("Get700Points").State);
         // The achieved quest heads the list; a tracked one shows its progress.
-        Assert.Equal(0f, Item("Get700Points").transform.localPosition.y);
-        Assert.Equal("50%", Item("Get1000Points").transform.Find("progressBar/progressText").GetComponent<TMPro.TextMeshPro>().text);
+        Assert.Equal(0f, Game.Item("Get700Points").transform.localPosition.y);
+        Assert.Equal("50%", Game.Item("Get1000Points").transform.Find("progressBar/progressText").GetComponent<TMPro.TextMeshPro>().text);
 
-        Game.Run("press Get");
+        Host.Run("press Get");
         Assert.Equal("QuestRewardPopup", Game.Top);
-        Game.Run("press OK");
-        Assert.Equal(STATE.REWARDED, Quest("Get700Points").State);
-        Assert.True(Quest("Get700Points").IsOnReward);
-        Game.Run("press Use");
-        Assert.False(Quest("Get700Points").IsOnReward);
+        Host.Run("press OK");
+        Assert.Equal(STATE.REWARDED, Game.Quest("Get700Points").State);
+        Assert.True(Game.Quest("Get700Points").IsOnReward);
+        Host.Run("press Use");
+        Assert.False(Game.Quest("Get700Points").IsOnReward);
 
         // The fifth video watched achieves the video quest.
-        Game.Tap(Item("WatchVideos5Times").transform.Find("Video").gameObject);
-        Assert.Equal(STATE.ACHIEVED, Quest("WatchVideos5Times").State);
+        Game.Tap(Game.Item("WatchVideos5Times").transform.Find("Video").gameObject);
+        Assert.Equal(STATE.ACHIEVED, Game.Quest("WatchVideos5Times").State);
 
         // A try quest's video turns its block on for three hours, counted down in the list.
-        Game.Tap(Item("WatchVideoToTry2").transform.Find("Video").gameObject);
-        Game.Run("press OK");
-        Assert.True(Quest("WatchVideoToTry2").IsOnReward);
-        Assert.StartsWith("02:59:", Item("WatchVideoToTry2").transform.Find("timer/timerText").GetComponent<TextMesh>().text);
+        Game.Tap(Game.Item("WatchVideoToTry2").transform.Find("Video").gameObject);
+        Host.Run("press OK");
+        Assert.True(Game.Quest("WatchVideoToTry2").IsOnReward);
+        Assert.StartsWith("02:59:", Game.Item("WatchVideoToTry2").transform.Find("timer/timerText").GetComponent<TextMesh>().text);
 
         // The videos took the app to the background and back: the next pause opens the popup.
-        Game.Run("back", "press Resume", "pause");
+        Host.Run("back", "press Resume", "pause");
         Assert.Equal("PausePopup", Game.Top);
     }
 
@@ -295,9 +286,9 @@ public class PopupTests
     {
         Host.Start(Game.Saved(20, new[] { 0, 0, 0 }), "back");
         Assert.Equal("WarningPopup", Game.Top);
-        Game.Run("press PlayOn", "press Pause", "back");
+        Host.Run("press PlayOn", "press Pause", "back");
         Assert.Null(Game.Top);
-        Game.Run("back", "press Quit");
+        Host.Run("back", "press Quit");
         Assert.True(EngineHost.QuitRequested);
     }
 

@@ -22,11 +22,6 @@ public class QuestTests
         return int.Parse(Regex.Match(quest.ID, @"\d+").Value);
     }
 
-    static BJQuest Find(string id)
-    {
-        return (BJQuest)QuestManager.Quests.Single(q => q.ID == id);
-    }
-
     [Fact]
     public void CountingQuestsAreAchievedAtTheirTargetsAndKeepTheRewardedState()
     {
@@ -46,36 +41,36 @@ public class QuestTests
             Assert.Equal(STATE.ACHIEVED, quest.State);
         }
 
-        Find("Get700Points").State = STATE.REWARDED;
+        Game.Quest("Get700Points").State = STATE.REWARDED;
         BlockJam.OnGetPoints(100000);
-        Assert.Equal(STATE.REWARDED, Find("Get700Points").State);
+        Assert.Equal(STATE.REWARDED, Game.Quest("Get700Points").State);
 
         // States are kept across starts.
         Host.Boot(prefs);
         QuestManager.Init();
-        Assert.Equal(STATE.REWARDED, Find("Get700Points").State);
-        Assert.Equal(STATE.ACHIEVED, Find("Get1000Points").State);
-        Assert.Equal(STATE.TRACKING, Find("WatchVideoToTry1").State);
+        Assert.Equal(STATE.REWARDED, Game.Quest("Get700Points").State);
+        Assert.Equal(STATE.ACHIEVED, Game.Quest("Get1000Points").State);
+        Assert.Equal(STATE.TRACKING, Game.Quest("WatchVideoToTry1").State);
     }
 
     [Fact]
     public void TryRewardsTurnOnForTheirOwnVideoAndExpireAfterThreeHours()
     {
         Host.Start(Game.Saved(20, new[] { 0, 0, 0 }), "press Pause", "press QuestBanner");
-        BJQuest[] tries = new[] { "WatchVideoToTry1", "WatchVideoToTry2", "WatchVideoToTry3" }.Select(Find).ToArray();
-        Game.Tap(PopupTests.Item("WatchVideoToTry2").transform.Find("Video").gameObject);
-        Game.Run("press OK");
+        BJQuest[] tries = new[] { "WatchVideoToTry1", "WatchVideoToTry2", "WatchVideoToTry3" }.Select(Game.Quest).ToArray();
+        Game.Tap(Game.Item("WatchVideoToTry2").transform.Find("Video").gameObject);
+        Host.Run("press OK");
         Assert.Equal(new[] { false, true, false }, tries.Select(q => q.IsOnReward));
-        Game.Tap(PopupTests.Item("WatchVideoToTry1").transform.Find("Video").gameObject);
-        Game.Run("press OK");
+        Game.Tap(Game.Item("WatchVideoToTry1").transform.Find("Video").gameObject);
+        Host.Run("press OK");
         Assert.Equal(new[] { true, true, false }, tries.Select(q => q.IsOnReward));
 
         // A new game turns off the reward whose video is three hours old.
         const string format = "yyyy/MM/dd HH:mm:ss";
         tries[0].WatchedVideoTime = DateTime.Now.AddHours(-3).AddMinutes(1).ToString(format);
         tries[1].WatchedVideoTime = DateTime.Now.AddHours(-3).AddSeconds(-1).ToString(format);
-        Game.Run("back", "press Restart", "press Pause", "press QuestBanner");
+        Host.Run("back", "press Restart", "press Pause", "press QuestBanner");
         Assert.Equal(new[] { true, false, false }, tries.Select(q => q.IsOnReward));
-        Assert.True(PopupTests.Item("WatchVideoToTry2").transform.Find("Video").gameObject.activeSelf);
+        Assert.True(Game.Item("WatchVideoToTry2").transform.Find("Video").gameObject.activeSelf);
     }
 }

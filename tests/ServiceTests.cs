@@ -35,7 +35,7 @@ public class ServiceTests
         Assert.Equal(new[] { 2 }, Game.Jam.blockManager.Blocks.Where(b => b.State == RECYCLE_STATE.OCCUPIED).Select(b => b.Index));
 
         // Switching the data set leaves the scene: the next entry starts a new game.
-        Game.Run("press Pause", "press A");
+        Host.Run("press Pause", "press A");
         Assert.Equal(0, Game.Jam.CurrentScore);
 
         // The bonus of an emptied board comes after the move is saved, and is saved too.
@@ -50,7 +50,7 @@ public class ServiceTests
     {
         Host.Start(Game.Saved(20, new[] { 0, 0, 0 }), "pause");
         Assert.Equal(6, Alarm.Registered.Count);
-        Game.Run("resume");
+        Host.Run("resume");
         Assert.Empty(Alarm.Registered);
         EngineHost.Quit();
         Assert.Equal(6, Alarm.Registered.Count);
@@ -124,7 +124,7 @@ public class ServiceTests
         string[] plan = DataContainer<Root>.Data.gameData.board;
         Assert.Equal(plan.Select(p => p.StartsWith("01")), Game.Jam.board.Tiles.Select(t => t.HasBlock));
 
-        Game.Run("press PlayInfo");
+        Host.Run("press PlayInfo");
         Assert.False(play.playTime.gameObject.activeSelf);
         Assert.False(play.dataSet.gameObject.activeSelf);
     }
@@ -149,13 +149,13 @@ public class ServiceTests
         Assert.Contains("sound: bgm", Host.Printed);
         Assert.Contains("sound: button", Host.Printed);
 
-        Game.Run("press BGM", "press SFX");
-        Assert.DoesNotContain("sound:", Game.Run("press Resume", "drag 0 1 0"));
+        Host.Run("press BGM", "press SFX");
+        Assert.DoesNotContain("sound:", Host.Run("press Resume", "drag 0 1 0"));
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
 
         // Rotate mode off turns the block back by three turns at once; the rotate clip has one channel.
-        Game.Run("press Pause", "press SFX", "press BGM", "press Resume", "press Rotate", "tap 1");
-        string printed = Game.Run("press Rotate");
+        Host.Run("press Pause", "press SFX", "press BGM", "press Resume", "press Rotate", "tap 1");
+        string printed = Host.Run("press Rotate");
         Assert.Single(printed.Split('\n'), l => l == "sound: rotate");
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "bgm");
     }

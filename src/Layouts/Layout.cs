@@ -59,12 +59,9 @@ public static class Layout
     /// </summary>
     public static GameObject Button(GameObject parent, GameObject target, string method, float x, float y, string name = null, float width = BUTTON_WIDTH)
     {
-        GameObject go = Child(parent, name ?? method.Replace("OnClick", string.Empty), x, y, -0.5f);
-        go.AddComponent<BoxCollider>().size = new Vector3(width, BUTTON_HEIGHT, 0.1f);
-        tk2dUIItem item = go.AddComponent<tk2dUIItem>();
-        item.sendMessageTarget = target;
+        tk2dUIItem item = Item<tk2dUIItem>(parent, target, name ?? method.Replace("OnClick", string.Empty), x, y, width);
         item.SendMessageOnClickMethodName = method;
-        return go;
+        return item.gameObject;
     }
 
     /// <summary>
@@ -72,12 +69,18 @@ public static class Layout
     /// </summary>
     public static tk2dUIToggleButton Toggle(GameObject parent, GameObject target, string method, float x, float y)
     {
-        GameObject go = Child(parent, method.Replace("OnToggle", string.Empty), x, y, -0.5f);
-        go.AddComponent<BoxCollider>().size = new Vector3(BUTTON_WIDTH, BUTTON_HEIGHT, 0.1f);
-        tk2dUIToggleButton toggle = go.AddComponent<tk2dUIToggleButton>();
-        toggle.sendMessageTarget = target;
+        tk2dUIToggleButton toggle = Item<tk2dUIToggleButton>(parent, target, method.Replace("OnToggle", string.Empty), x, y, BUTTON_WIDTH);
         toggle.SendMessageOnToggleMethodName = method;
         return toggle;
+    }
+
+    static T Item<T>(GameObject parent, GameObject target, string name, float x, float y, float width) where T : tk2dUIItem
+    {
+        GameObject go = Child(parent, name, x, y, -0.5f);
+        go.AddComponent<BoxCollider>().size = new Vector3(width, BUTTON_HEIGHT, 0.1f);
+        T item = go.AddComponent<T>();
+        item.sendMessageTarget = target;
+        return item;
     }
 
     /// <summary>
@@ -89,7 +92,7 @@ public static class Layout
     }
 
     /// <summary>
-    /// A popup root with its handler, the scene camera and its own curtain object.
+    /// A popup's or the play scene's root with its handler, the scene camera and its own curtain object.
     /// </summary>
     public static T Popup<T>(string name) where T : MonoBehaviour
     {

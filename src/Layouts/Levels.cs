@@ -63,10 +63,8 @@ public static class Levels
 
     static GameObject PlayScene()
     {
-        GameObject root = Layout.Root("PlayScene");
-        PlaySceneHandler h = root.AddComponent<PlaySceneHandler>();
-        Layout.Set(h, "cam", Camera.main);
-        Layout.Set(h, "curtain", Layout.Child(root, "dim", 0f, 0f, 0.5f));
+        PlaySceneHandler h = Layout.Popup<PlaySceneHandler>("PlayScene");
+        GameObject root = h.gameObject;
         GameObject form = Layout.Child(root, "form");
         h.form = form.transform;
 

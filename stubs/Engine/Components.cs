@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     // An orthographic camera looking down +z from its position; rotation is not taken into account.
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public float orthographicSize { get; set; } = 5f;
 
@@ -13,14 +13,14 @@ namespace UnityEngine
             get { return (float)Screen.width / Screen.height; }
         }
 
-        // The first enabled camera on an active object, in creation order.
+        // The first camera on an active object, in creation order.
         public static Camera main
         {
             get
             {
                 foreach (Component c in EngineHost.components)
                 {
-                    if (c is Camera cam && !cam.destroyed && cam.enabled && cam.gameObject.activeInHierarchy)
+                    if (c is Camera cam && !cam.destroyed && cam.gameObject.activeInHierarchy)
                     {
                         return cam;
                     }
@@ -51,30 +51,14 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material shared;
-        Material own;
-
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get { return shared; }
-            set { shared = value; }
-        }
+        public Material sharedMaterial { get; set; }
 
-        // The first use makes the renderer's own copy of its material, as the engine does.
+        // No material is shared between renderers here, so the renderer's own is its shared one.
         public Material material
         {
-            get
-            {
-                if (own == null || shared != own)
-                {
-                    own = new Material(shared);
-                    shared = own;
-                }
-                return own;
-            }
-            set { shared = value; }
+            get { return sharedMaterial ?? (sharedMaterial = new Material()); }
         }
 
         // The mesh's bounds when a MeshFilter holds one, else a unit box, carried into the world.
@@ -97,19 +81,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-
-        public Material()
-        {
-        }
-
-        public Material(Material source)
-        {
-            if (source != null)
-            {
-                name = source.name;
-                floats = new Dictionary<string, float>(source.floats);
-            }
-        }
 
         public float GetFloat(string propertyName)
         {
@@ -205,7 +176,7 @@ namespace UnityEngine
         }
     }
 
-    public class Animator : Behaviour
+    public class Animator : Component
     {
     }
 
@@ -223,10 +194,10 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; } = 1f;
+        public float length { get; } = 1f;
     }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         bool playing;
         float startTime;

@@ -1,15 +1,11 @@
-// Stand-in for the engine's coroutine types: YieldInstruction, Coroutine, WaitForSeconds, CustomYieldInstruction, WaitUntil (namespace UnityEngine).
+// Stand-in for the engine's coroutine types: Coroutine, WaitForSeconds, WaitUntil (namespace UnityEngine).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
@@ -30,7 +26,7 @@ namespace UnityEngine
 
         bool Ready
         {
-            get { return Time.frameCount > waitFrame && Time.time + 1e-4f >= waitTime && (waitFor == null || waitFor.done); }
+            get { return Time.frames > waitFrame && Time.time + 1e-4f >= waitTime && (waitFor == null || waitFor.done); }
         }
 
         // Runs the routine until it yields something that is not yet over, or ends.
@@ -62,14 +58,14 @@ namespace UnityEngine
                     stack.Push(nested);
                     continue;
                 }
-                waitFrame = Time.frameCount;
+                waitFrame = Time.frames;
                 waitFor = current as Coroutine;
                 waitTime = current is WaitForSeconds w ? Time.time + w.seconds : 0f;
             }
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -79,26 +75,8 @@ namespace UnityEngine
         }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
+    // Waits while the predicate is false.
+    public sealed class WaitUntil : IEnumerator
     {
         readonly Func<bool> predicate;
 
@@ -107,9 +85,18 @@ namespace UnityEngine
             this.predicate = predicate;
         }
 
-        public override bool keepWaiting
+        public object Current
         {
-            get { return !predicate(); }
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return !predicate();
+        }
+
+        public void Reset()
+        {
         }
     }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine
             pendingLevel = null;
             Time.now = 0;
             Time.frames = 0;
-            Time.deltaTime = FrameTime;
             mousePosition = Vector3.zero;
             mousePressed = backPressed = false;
             mouseTarget = null;
@@ -159,7 +158,6 @@ namespace UnityEngine
         {
             inFrame = true;
             Time.frames++;
-            Time.deltaTime = FrameTime;
             Time.now += FrameTime;
             DispatchInput();
             foreach (MonoBehaviour mb in Behaviours())

@@ -1,8 +1,7 @@
-// Stand-in for the 2-D engine's core object model (namespace UnityEngine): Object, GameObject, Component, Behaviour, MonoBehaviour.
+// Stand-in for the 2-D engine's core object model (namespace UnityEngine): Object, GameObject, Component, MonoBehaviour.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -105,11 +104,6 @@ namespace UnityEngine
         {
             return id;
         }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
     }
 
     public sealed class GameObject : Object
@@ -170,7 +164,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        mb.Deactivate(true);
+                        mb.Deactivate();
                     }
                 }
             }
@@ -185,12 +179,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type componentType)
-        {
-            Component c = (Component)Activator.CreateInstance(componentType, true);
+            T c = (T)Activator.CreateInstance(typeof(T), true);
             c.gameObject = this;
             components.Add(c);
             EngineHost.components.Add(c);
@@ -245,13 +234,7 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && c is T t)
-                {
-                    found.Add(t);
-                }
-            }
+            found.AddRange(GetComponents<T>());
             foreach (Transform child in transform.children)
             {
                 child.gameObject.Collect(found, includeInactive);
@@ -353,30 +336,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-        bool isEnabled = true;
-
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value)
-                {
-                    return;
-                }
-                isEnabled = value;
-                EnabledChanged();
-            }
-        }
-
-        internal virtual void EnabledChanged()
-        {
-        }
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awoken;
         internal bool started;
@@ -389,41 +349,26 @@ namespace UnityEngine
                 awoken = true;
                 EngineHost.Call(this, "Awake");
             }
-            if (!live && enabled && !destroyed && gameObject.activeInHierarchy)
+            if (!live && !destroyed && gameObject.activeInHierarchy)
             {
                 live = true;
                 EngineHost.Call(this, "OnEnable");
             }
         }
 
-        internal void Deactivate(bool stopCoroutines)
+        internal void Deactivate()
         {
             if (live)
             {
                 live = false;
                 EngineHost.Call(this, "OnDisable");
             }
-            if (stopCoroutines)
-            {
-                StopAllCoroutines();
-            }
-        }
-
-        internal override void EnabledChanged()
-        {
-            if (enabled && gameObject.activeInHierarchy)
-            {
-                Activate();
-            }
-            else if (!enabled)
-            {
-                Deactivate(false);
-            }
+            StopAllCoroutines();
         }
 
         internal override void Release()
         {
-            Deactivate(true);
+            Deactivate();
             if (awoken && !destroyed)
             {
                 EngineHost.Call(this, "OnDestroy");
@@ -436,53 +381,41 @@ namespace UnityEngine
             return EngineHost.StartRoutine(this, routine, null);
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
+        public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = EngineHost.FindMessage(GetType(), methodName);
-            if (method == null)
+            if (EngineHost.FindMessage(GetType(), methodName) == null)
             {
                 EngineHost.Log("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            object routine = method.Invoke(this, method.GetParameters().Length == 0 ? null : new object[] { value });
-            return EngineHost.StartRoutine(this, routine as IEnumerator, methodName);
+            return EngineHost.StartRoutine(this, EngineHost.Call(this, methodName) as IEnumerator, methodName);
         }
 
         public void StopCoroutine(IEnumerator routine)
         {
-            foreach (Coroutine co in EngineHost.coroutines)
-            {
-                if (co.owner == this && co.root == routine)
-                {
-                    co.done = true;
-                }
-            }
+            Stop(co => co.root == routine);
         }
 
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine != null && routine.owner == this)
-            {
-                routine.done = true;
-            }
+            Stop(co => co == routine);
         }
 
         public void StopCoroutine(string methodName)
         {
-            foreach (Coroutine co in EngineHost.coroutines)
-            {
-                if (co.owner == this && co.methodName == methodName)
-                {
-                    co.done = true;
-                }
-            }
+            Stop(co => co.methodName == methodName);
         }
 
         public void StopAllCoroutines()
         {
+            Stop(co => true);
+        }
+
+        void Stop(Predicate<Coroutine> match)
+        {
             foreach (Coroutine co in EngineHost.coroutines)
             {
-                if (co.owner == this)
+                if (co.owner == this && match(co))
                 {
                     co.done = true;
                 }

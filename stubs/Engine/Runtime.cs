@@ -8,7 +8,10 @@ namespace UnityEngine
         internal static double now;
         internal static int frames;
 
-        public static float deltaTime { get; internal set; } = EngineHost.FrameTime;
+        public static float deltaTime
+        {
+            get { return EngineHost.FrameTime; }
+        }
 
         public static float time
         {
@@ -18,11 +21,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup
         {
             get { return (float)now; }
-        }
-
-        public static int frameCount
-        {
-            get { return frames; }
         }
     }
 
@@ -47,7 +45,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -112,7 +109,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 

@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
-        Transform parentTransform;
 
         internal Transform()
         {
@@ -18,32 +17,20 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get; private set; }
 
+        // The local placement is kept; worldPositionStays is not looked at, as every caller passes false.
         public void SetParent(Transform p, bool worldPositionStays)
         {
             bool was = gameObject.activeInHierarchy;
-            Vector3 pos = position;
-            Quaternion rot = rotation;
-            Vector3 scale = lossyScale;
-            if (parentTransform != null)
+            if (parent != null)
             {
-                parentTransform.children.Remove(this);
+                parent.children.Remove(this);
             }
-            parentTransform = p;
+            parent = p;
             if (p != null)
             {
                 p.children.Add(this);
-            }
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                localScale = p == null ? scale : Divide(scale, p.lossyScale);
             }
             if (was != gameObject.activeInHierarchy)
             {
@@ -55,12 +42,6 @@ namespace UnityEngine
         {
             get { return parent == null ? localPosition : parent.TransformPoint(localPosition); }
             set { localPosition = parent == null ? value : parent.InverseTransformPoint(value); }
-        }
-
-        public Quaternion rotation
-        {
-            get { return parent == null ? localRotation : parent.rotation * localRotation; }
-            set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
         }
 
         public Vector3 localEulerAngles

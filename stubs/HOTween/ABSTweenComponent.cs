@@ -50,7 +50,7 @@ namespace Holoville.HOTween
             }
         }
 
-        public CustomYieldInstruction WaitForCompletion()
+        public WaitUntil WaitForCompletion()
         {
             return new WaitUntil(() => isComplete || isKilled);
         }

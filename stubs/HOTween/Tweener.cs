@@ -213,8 +213,7 @@ namespace Holoville.HOTween
                 else
                 {
                     Vector3 a = (Vector3)from;
-                    Vector3 b = (Vector3)to;
-                    Vector3 v = new Vector3(Lerp(a.x, b.x, t), Lerp(a.y, b.y, t), Lerp(a.z, b.z, t));
+                    Vector3 v = a + ((Vector3)to - a) * t;
                     Value = rotation ? (object)Quaternion.Euler(v) : v;
                 }
             }
@@ -232,10 +231,7 @@ namespace Holoville.HOTween
                     float length = Vector3.Distance(path[i - 1], path[i]);
                     if (left <= length && length > 0f)
                     {
-                        Vector3 a = path[i - 1];
-                        Vector3 b = path[i];
-                        float f = left / length;
-                        return new Vector3(Lerp(a.x, b.x, f), Lerp(a.y, b.y, f), Lerp(a.z, b.z, f));
+                        return path[i - 1] + (path[i] - path[i - 1]) * (left / length);
                     }
                     left -= length;
                 }

@@ -21,7 +21,7 @@ namespace PriveLio
 
         public static void Register(string key, string title, string text, DateTime time, bool repeat)
         {
-            Registered[key] = new Notice { title = title, text = text, time = time, repeat = repeat };
+            Registered[key] = new Notice { text = text, time = time };
             EngineHost.Log(string.Format("alarm: {0} at {1:yyyy-MM-dd HH:mm}: {2} - {3}", key, time, title, text));
         }
 
@@ -37,10 +37,8 @@ namespace PriveLio
 
         public class Notice
         {
-            public string title;
             public string text;
             public DateTime time;
-            public bool repeat;
         }
     }
 }

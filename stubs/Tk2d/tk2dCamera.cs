@@ -9,53 +9,14 @@ public class tk2dUIMask : MonoBehaviour
 {
 }
 
+/// <summary>
+/// Keeps the scroll and the lengths the game sets; the content is never moved, since the game only
+/// scrolls back to the top.
+/// </summary>
 public class tk2dUIScrollableArea : MonoBehaviour
 {
     public GameObject contentContainer;
-    float scrollValue;
-    float contentLength;
-    float visibleAreaLength;
-
-    public float Value
-    {
-        get { return scrollValue; }
-        set
-        {
-            scrollValue = Mathf.Clamp01(value);
-            Scroll();
-        }
-    }
-
-    public float ContentLength
-    {
-        get { return contentLength; }
-        set
-        {
-            contentLength = value;
-            Scroll();
-        }
-    }
-
-    public float VisibleAreaLength
-    {
-        get { return visibleAreaLength; }
-        set
-        {
-            visibleAreaLength = value;
-            Scroll();
-        }
-    }
-
-    /// <summary>
-    /// Moves the content container up by Value times the length of content that does not fit.
-    /// </summary>
-    void Scroll()
-    {
-        if (contentContainer != null)
-        {
-            Vector3 position = contentContainer.transform.localPosition;
-            position.y = scrollValue * Mathf.Max(0f, contentLength - visibleAreaLength);
-            contentContainer.transform.localPosition = position;
-        }
-    }
+    public float Value;
+    public float ContentLength;
+    public float VisibleAreaLength;
 }

@@ -5,20 +5,14 @@ public class tk2dUIItem : MonoBehaviour
 {
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = string.Empty;
-    bool isPressed;
 
-    void OnMouseDown()
-    {
-        isPressed = true;
-    }
-
+    // The engine sends it only to the active object the press began on.
     void OnMouseUp()
     {
-        if (isPressed && tk2dUIManager.TakesTaps(gameObject))
+        if (tk2dUIManager.TakesTaps(gameObject))
         {
             Click();
         }
-        isPressed = false;
     }
 
     internal virtual void Click()
@@ -58,7 +52,7 @@ public class tk2dUIManager
     internal static bool TakesTaps(GameObject go)
     {
         BoxCollider box = go.GetComponent<BoxCollider>();
-        return go.activeInHierarchy && box != null && box.enabled;
+        return box != null && box.enabled;
     }
 
     /// <summary>
