@@ -13,8 +13,7 @@ public class AngleAnimation : MonoBehaviour
     private Renderer progress;
 
     /// <summary>
-    /// The id passed to Complete uses the instance id while the sequence id uses the object name,
-    /// so Complete does not target the sequence created here.
+    /// A turn still running is completed first; the sequence is named by the instance id.
     /// </summary>
     public Sequence Do (Renderer _progress, float startAngle, float endAngle, float durationSec)
     {
@@ -23,7 +22,7 @@ public class AngleAnimation : MonoBehaviour
         this.progress = _progress;
 
         num = startAngle;
-        Sequence seq = new Sequence(new SequenceParms().Id(gameObject.name + "_COUNT_ANIMATION"));
+        Sequence seq = new Sequence(new SequenceParms().Id(gameObject.GetInstanceID() + "_COUNT_ANIMATION"));
 
         TweenParms parms = new TweenParms().Prop("num", endAngle)
                 .Ease(EaseType.EaseOutSine)

@@ -10,7 +10,7 @@ public class BJAlarm:MonoBehaviour
     /// <summary>
     /// Computed once per process, so the day count is fixed from the first use of this class.
     /// </summary>
-    static System.TimeSpan elapsedFromInstall = System.DateTime.Now - PriveLio.Profile.InstallTime.ToUniversalTime();
+    static System.TimeSpan elapsedFromInstall = System.DateTime.UtcNow - PriveLio.Profile.InstallTime.ToUniversalTime();
 
     public static void RegisterAlarm()        
     {

@@ -1056,7 +1056,7 @@ public class BlockJam : MonoBehaviour
             case "d3_returned":
                 // This fires only when exactly three whole days have passed since install, and
                 // only once, guarded by the isReturned3Days flag.
-                TimeSpan d = DateTime.Now - Profile.InstallTime.ToUniversalTime();
+                TimeSpan d = DateTime.UtcNow - Profile.InstallTime.ToUniversalTime();
                 if (d.Days != 3) return;
 
                 if (PlayerPrefs.GetInt("isReturned3Days", 0) == 0)

@@ -577,9 +577,11 @@ public class Board : MonoBehaviour
             bt.RemoveBlock();
             bt.RemoveBlockSquareUI();
 
-            // The block is removed before the star check, and HasStar is not cleared here.
+            // A star flies from each removed tile that carries one, counted as a line clear counts it.
             if (bt.HasStar)
             {
+                starAnimCount++;
+                bt.HasStar = false;
                 GainStar(bt);
             }
         }

@@ -21,14 +21,13 @@ public class CountAnimation : MonoBehaviour
     public TextMeshPro text;
 
     /// <summary>
-    /// Complete runs on an id with the instance id while the sequence is named by the object name,
-    /// so Complete does not target the sequence created here.
+    /// A count still running is completed first; the sequence is named by the instance id.
     /// </summary>
     public Sequence Do (int target, float durationSec)
     {
         HOTween.Complete(gameObject.GetInstanceID() + "_COUNT_ANIMATION");
 
-        Sequence seq = new Sequence(new SequenceParms().Id(gameObject.name + "_COUNT_ANIMATION"));
+        Sequence seq = new Sequence(new SequenceParms().Id(gameObject.GetInstanceID() + "_COUNT_ANIMATION"));
 
         TweenParms parms = new TweenParms().Prop("num", target)
                 .OnUpdate(() => UpdateText())

@@ -26,8 +26,7 @@ public class DashBound : MonoBehaviour
         float borderWidth = blockScale * border * 0.01f;
         float radius = blockScale * round * 0.01f;
         float lineWidth2 = blockScale * lineWidth * 0.01f;
-        // The lineUVScale field has no effect; 3 is always passed.
-        float uvScale = 3;
+        float uvScale = lineUVScale;
 
         // destroy before mesh
         if (mesh != null)
@@ -57,7 +56,7 @@ public class DashBound : MonoBehaviour
         // In this method the corner radius scales with the rect width rather than blockScale.
         float radius = rc.width * round * 0.01f;
         float lineWidth2 = blockScale * lineWidth * 0.01f;
-        float uvScale = 3;
+        float uvScale = lineUVScale;
 
         // destroy before mesh
         if (mesh != null)

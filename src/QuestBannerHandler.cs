@@ -54,7 +54,7 @@ public class QuestBannerHandler : MonoBehaviour
         // Time on screen is 0.5 down + 2.5 wait + 0.5 up = 3.5 seconds.
         var totalTween = new Holoville.HOTween.Sequence();
 
-        var tweenDown = new Holoville.HOTween.TweenParms().Prop("localPosition", Vector3.down * 2.79f).Ease(Holoville.HOTween.EaseType.EaseOutBack);
+        var tweenDown = new Holoville.HOTween.TweenParms().Prop("localPosition", new Vector3(0f, -2.79f, banner.transform.localPosition.z)).Ease(Holoville.HOTween.EaseType.EaseOutBack);
         totalTween.AppendCallback(() => { BMSoundHelper.Play("newbest", false, 1f); });
 
         totalTween.Append(Holoville.HOTween.HOTween.To(banner.transform, QUEST_DOWN_TIME, tweenDown));

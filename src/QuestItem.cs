@@ -406,6 +406,7 @@ public class QuestItem : BMRecycler
 
 	void ScaleUpDown()
 	{
+		HOTween.Complete(block.transform);
 		TweenParms pam = new TweenParms()
 			.Prop("localScale", block.transform.localScale * 1.5f).Ease(EaseType.EaseOutCubic)
 				.Loops(2, LoopType.Yoyo);

@@ -89,7 +89,7 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
         Dictionary<STATE, int> orderLookup = GetOrderLookup();
 
         // OrderBy is a stable sort, so this second sort keeps the group/index order within each
-        // state; a state missing from the lookup (such as WAITING) throws KeyNotFoundException.
+        // state.
         quests = quests.AsEnumerable().OrderBy(q => orderLookup[q.State]).ToList();
 
         // 그리기
@@ -102,12 +102,12 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
             }
         }
 
-        // Experience-reward quests come next; watch quests only while WAITING.
+        // Experience-reward quests not yet drawn come next; watch quests only while WAITING.
         foreach(Quest quest in quests)
         {
             BJQuest bJQuest = (BJQuest)quest;
             
-            if(bJQuest.IsExperienceReward)
+            if(bJQuest.IsExperienceReward && quest.State != STATE.ACHIEVED)
             {
                 SetQuestItem(bJQuest);
             }
@@ -176,6 +176,7 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
         orderLookup.Add(STATE.ACHIEVED, 1);
         orderLookup.Add(STATE.REWARDED, 2);
         orderLookup.Add(STATE.TRACKING, 3);
+        orderLookup.Add(STATE.WAITING, 4);
 
         return orderLookup;
     }

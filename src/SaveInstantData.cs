@@ -65,8 +65,7 @@ public class SaveInstantData {
                     return data;
                 }
 
-                // A save that fails to load is thrown away for a fresh game, unlike
-                // DeserializePreviousMove, which returns the partly loaded data.
+                // A save that fails to load is thrown away for a fresh game.
                 return new InstantSave();
             }
         }
@@ -95,7 +94,7 @@ public class SaveInstantData {
                     return data;
                 }
 
-                return data;
+                return new InstantSave();
             }
         }
     }

@@ -116,13 +116,14 @@ public class ScoreFeedback : BMRecycler {
   }
   
   void Animate() {
+    Vector3 scale = transform.localScale;
     transform.localScale = Vector3.zero;
     
     Sequence seq = new Sequence();
     TweenParms pam;
     
     pam = new TweenParms()
-      .Prop("localScale", Vector3.one * 1.5f).Ease(EaseType.EaseInOutBack);
+      .Prop("localScale", scale).Ease(EaseType.EaseInOutBack);
     seq.Insert(ANIMATION_SEC*0.4f, HOTween.To(transform, ANIMATION_SEC, pam));
     
 		Color destColor = label.color;

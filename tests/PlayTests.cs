@@ -169,7 +169,9 @@ public class PlayTests
     [Fact]
     public void ThreeByThreeThatFitsNowhereBecomesAMagicBlockThatRemovesTheTilesUnderIt()
     {
-        string prefs = Saved(OnlyUpright, new[] { T9_1, T1_1, NONE }, 1);
+        // Two stars lie under the block.
+        string[] board = OnlyUpright.Select((row, i) => i == 2 ? "#.#.*.#." : i == 3 ? ".#.*.#.#" : row).ToArray();
+        string prefs = Saved(board, new[] { T9_1, T1_1, NONE }, 1);
         string[] shows = Shows(Host.Start(prefs, "show", "tap 0", "show", "press Watch", "show", "drag 0 3 3", "show"));
         Assert.Contains("slot 0: T9_1 turned 0, first tile 0,0, dimmed", shows[0]);
         Assert.Contains("slot 0: T9_1 turned 0, first tile 0,0, dimmed, video button", shows[1]);
@@ -179,6 +181,10 @@ public class PlayTests
         Assert.Contains("  5  # . # . . . # .", shows[3]);
         Assert.Contains("  4  . # . . . . . #", shows[3]);
         Assert.DoesNotContain("hand guide", shows[3]);
+        // Their stars flew to the gauge, and no flight is left counted.
+        Assert.Contains("(stars 2)", shows[3]);
+        Assert.Equal(0, Game.Jam.board.StarAnimCount);
+        Assert.DoesNotContain(Game.Jam.board.Tiles, t => t.HasStar);
     }
 
     [Fact]

@@ -259,6 +259,14 @@ public class PopupTests
         // The videos took the app to the background and back: the next pause opens the popup.
         Host.Run("back", "press Resume", "pause");
         Assert.Equal("PausePopup", Game.Top);
+
+        // Two quests achieved at once: their banners stand at two depths. An achieved try quest is listed once.
+        prefs = Game.Saved(999, new[] { 0, 0, 0 });
+        PlayerPrefs.SetInt("isWatchVideoToTry1", 1);
+        Host.Start(prefs, "drag 0 0 0");
+        Assert.Equal(2, Object.FindObjectsOfType<QuestBanner>().Select(b => b.transform.localPosition.z).Distinct().Count());
+        Host.Run("press Pause", "press QuestBanner");
+        Assert.Equal(20, Object.FindObjectsOfType<QuestItem>().Length);
     }
 
     [Fact]
