@@ -170,7 +170,7 @@ public class PlayTests
     public void ThreeByThreeThatFitsNowhereBecomesAMagicBlockThatRemovesTheTilesUnderIt()
     {
         // Two stars lie under the block.
-        string[] board = OnlyUpright.Select((row, i) => i == 2 ? "#.#.*.#." : i == 3 ? ".#.*.#.#" : row).ToArray();
+        string[] board = { "#.#.#.#.", ".#.#.#.#", "#.#.*.#.", ".#.*.#.#", "#.#.#.#.", ".#.#.#.#", "..#.#.#.", ".#.#.#.#" };
         string prefs = Saved(board, new[] { T9_1, T1_1, NONE }, 1);
         string[] shows = Shows(Host.Start(prefs, "show", "tap 0", "show", "press Watch", "show", "drag 0 3 3", "show"));
         Assert.Contains("slot 0: T9_1 turned 0, first tile 0,0, dimmed", shows[0]);
