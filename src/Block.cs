@@ -195,33 +195,33 @@ public class Block : BMRecycler
 		this.IsMagicBlock = false;
 		this.rotation = _rotation;
 		this.ShowShine(false);
-		int[,] array = BJConst.BLOCK_SHAPES[(int)_type];
+		int[,] shape = BJConst.BLOCK_SHAPES[(int)_type];
 		// COUNT is the default meaning "not given" and becomes A0, though the shape itself is
 		// always built unrotated.
 		if (this.rotation == Block.ROTATION.COUNT)
 		{
 			this.rotation = Block.ROTATION.A0;
 		}
-		string text = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
-		int length = array.GetLength(0);
-		int length2 = array.GetLength(1);
+		string spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
+		int rows = shape.GetLength(0);
+		int cols = shape.GetLength(1);
 		// Centers the shape on the block origin: a 3-wide shape with gap g gives offsetX = g, so
 		// columns sit at -g, 0, +g.
-		this.offsetX = ((float)length2 - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)length - 1f) * BJConst.TILE_GAP * 0.5f;
-		for (int i = 0; i < length; i++)
+		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		for (int i = 0; i < rows; i++)
 		{
-			for (int j = 0; j < length2; j++)
+			for (int j = 0; j < cols; j++)
 			{
-				if (array[i, j] != 0)
+				if (shape[i, j] != 0)
 				{
-					BlockTile item = BMPool.GetItem<BlockTile>("blockTile", this.transform);
-					item.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
-					item.transform.localRotation = Quaternion.identity;
-					item.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
-					item.SetSprite(text);
-					item.SetColor(Color.white);
-					item.SetStar(false);
+					BlockTile tile = BMPool.GetItem<BlockTile>("blockTile", this.transform);
+					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localRotation = Quaternion.identity;
+					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
+					tile.SetSprite(spriteName);
+					tile.SetColor(Color.white);
+					tile.SetStar(false);
 					if (BJConst.BLOCK_STAR[(int)_type][i, j] == 1)
 					{
 						// Types below 18 roll a star per starred cell with probability
@@ -229,24 +229,24 @@ public class Block : BMRecycler
 						// their stars.
 						if ((int)_type < 18)
 						{
-							int num = BMTool.Rand(0, 100);
-							if (num < BJHelper.BlockStarGenRate)
+							int roll = BMTool.Rand(0, 100);
+							if (roll < BJHelper.BlockStarGenRate)
 							{
-								item.SetStar(true);
+								tile.SetStar(true);
 							}
 						}
 						else
 						{
-							item.SetStar(true);
+							tile.SetStar(true);
 						}
 					}
-					item.ActiveDropShadow(false);
-					this.tiles.Add(item);
+					tile.ActiveDropShadow(false);
+					this.tiles.Add(tile);
 					this.videoButton.transform.localRotation = Quaternion.identity;
 				}
 			}
 		}
-		this.matrix = array;
+		this.matrix = shape;
 		// Counts every shape built by any block, shared across all instances.
 		Block.drawCount++;
 	}
@@ -262,51 +262,51 @@ public class Block : BMRecycler
 		this.IsMagicBlock = false;
 		this.rotation = _rotation;
 		this.ShowShine(false);
-		int[,] array = BJConst.BLOCK_SHAPES[(int)_type];
+		int[,] shape = BJConst.BLOCK_SHAPES[(int)_type];
 		if (this.rotation == Block.ROTATION.COUNT)
 		{
 			this.rotation = Block.ROTATION.A0;
 		}
-		string text = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
-		int length = array.GetLength(0);
-		int length2 = array.GetLength(1);
-		this.offsetX = ((float)length2 - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)length - 1f) * BJConst.TILE_GAP * 0.5f;
-		for (int i = 0; i < length; i++)
+		string spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
+		int rows = shape.GetLength(0);
+		int cols = shape.GetLength(1);
+		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		for (int i = 0; i < rows; i++)
 		{
-			for (int j = 0; j < length2; j++)
+			for (int j = 0; j < cols; j++)
 			{
-				if (array[i, j] != 0)
+				if (shape[i, j] != 0)
 				{
-					BlockTile item = BMPool.GetItem<BlockTile>("questBlockTile", this.transform);
-					item.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
-					item.transform.localRotation = Quaternion.identity;
-					item.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
-					item.SetSprite(text);
-					item.SetColor(Color.white);
-					item.SetStar(false);
+					BlockTile tile = BMPool.GetItem<BlockTile>("questBlockTile", this.transform);
+					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localRotation = Quaternion.identity;
+					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
+					tile.SetSprite(spriteName);
+					tile.SetColor(Color.white);
+					tile.SetStar(false);
 					if (BJConst.BLOCK_STAR[(int)_type][i, j] == 1)
 					{
 						if ((int)_type < 18)
 						{
-							int num = BMTool.Rand(0, 100);
-							if (num < BJHelper.BlockStarGenRate)
+							int roll = BMTool.Rand(0, 100);
+							if (roll < BJHelper.BlockStarGenRate)
 							{
-								item.SetStar(true);
+								tile.SetStar(true);
 							}
 						}
 						else
 						{
-							item.SetStar(true);
+							tile.SetStar(true);
 						}
 					}
-					item.ActiveDropShadow(false);
-					this.tiles.Add(item);
+					tile.ActiveDropShadow(false);
+					this.tiles.Add(tile);
 					this.videoButton.transform.localRotation = Quaternion.identity;
 				}
 			}
 		}
-		this.matrix = array;
+		this.matrix = shape;
 		Block.drawCount++;
 	}
 
@@ -317,42 +317,42 @@ public class Block : BMRecycler
 		this.type = _type;
 		this.rotation = _rotation;
 		this.ShowShine(false);
-		int[,] array = BJConst.BLOCK_SHAPES[(int)_type];
+		int[,] shape = BJConst.BLOCK_SHAPES[(int)_type];
 		if (this.rotation == Block.ROTATION.COUNT)
 		{
 			this.rotation = Block.ROTATION.A0;
 		}
-		string text = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
-		int length = array.GetLength(0);
-		int length2 = array.GetLength(1);
-		this.offsetX = ((float)length2 - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)length - 1f) * BJConst.TILE_GAP * 0.5f;
-		for (int i = 0; i < length; i++)
+		string spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
+		int rows = shape.GetLength(0);
+		int cols = shape.GetLength(1);
+		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		for (int i = 0; i < rows; i++)
 		{
-			for (int j = 0; j < length2; j++)
+			for (int j = 0; j < cols; j++)
 			{
-				if (array[i, j] != 0)
+				if (shape[i, j] != 0)
 				{
-					BlockTile item = BMPool.GetItem<BlockTile>("blockTile", this.transform);
-					item.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
-					item.transform.localRotation = Quaternion.identity;
-					item.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
-					item.SetSprite(text);
-					item.SetColor(Color.white);
-					item.SetStar(false);
+					BlockTile tile = BMPool.GetItem<BlockTile>("blockTile", this.transform);
+					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localRotation = Quaternion.identity;
+					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
+					tile.SetSprite(spriteName);
+					tile.SetColor(Color.white);
+					tile.SetStar(false);
 					// Stars are restored only for starred cells when the saved rotation is A90;
 					// stars are not rolled randomly here, and IsMagicBlock is left as it was.
 					if (BJConst.BLOCK_STAR[(int)_type][i, j] == 1 && _rotation == Block.ROTATION.A90)
 					{
-						item.SetStar(true);
+						tile.SetStar(true);
 					}
-					item.ActiveDropShadow(false);
-					this.tiles.Add(item);
+					tile.ActiveDropShadow(false);
+					this.tiles.Add(tile);
 					this.videoButton.transform.localRotation = Quaternion.identity;
 				}
 			}
 		}
-		this.matrix = array;
+		this.matrix = shape;
 		Block.drawCount++;
 	}
 
@@ -361,8 +361,8 @@ public class Block : BMRecycler
 		this.isSnapping = true;
 		// Raises z by 3.2 on arrival; the tween id is the transform's instance id so it can be
 		// found or killed per block.
-		Vector3 value = new Vector3(pos.x, pos.y, this.transform.position.z + 3.2f);
-		TweenParms tweenParms = new TweenParms().Prop("position", value).IntId(this.transform.GetInstanceID()).Ease(EaseType.EaseOutQuad).OnComplete(delegate
+		Vector3 targetPosition = new Vector3(pos.x, pos.y, this.transform.position.z + 3.2f);
+		TweenParms tweenParms = new TweenParms().Prop("position", targetPosition).IntId(this.transform.GetInstanceID()).Ease(EaseType.EaseOutQuad).OnComplete(delegate
 		{
 			// Child colliders are re-enabled only once the snap finishes, keeping the piece from
 			// being grabbed mid-move.
@@ -379,10 +379,10 @@ public class Block : BMRecycler
 
 	public void SetEnableChildCollider(bool enable)
 	{
-		BoxCollider[] componentsInChildren = base.GetComponentsInChildren<BoxCollider>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		BoxCollider[] colliders = base.GetComponentsInChildren<BoxCollider>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			BoxCollider boxCollider = componentsInChildren[i];
+			BoxCollider boxCollider = colliders[i];
 			boxCollider.enabled = enable;
 		}
 	}
@@ -423,9 +423,9 @@ public class Block : BMRecycler
 
 	public void AbandonBlockTiles()
 	{
-		foreach (BlockTile current in this.tiles)
+		foreach (BlockTile tile in this.tiles)
 		{
-			BMPool.Abandon(current.gameObject);
+			BMPool.Abandon(tile.gameObject);
 		}
 	}
 
@@ -435,21 +435,21 @@ public class Block : BMRecycler
 	/// </summary>
 	private int[,] RotateMatrixCounterClockwise(int[,] oldMatrix)
 	{
-		int[,] array = new int[oldMatrix.GetLength(1), oldMatrix.GetLength(0)];
-		int num = oldMatrix.GetLength(1) - 1;
-		int num2 = 0;
-		while (num >= 0)
+		int[,] rotatedMatrix = new int[oldMatrix.GetLength(1), oldMatrix.GetLength(0)];
+		int oldCol = oldMatrix.GetLength(1) - 1;
+		int newRow = 0;
+		while (oldCol >= 0)
 		{
-			int num3 = 0;
+			int newCol = 0;
 			for (int i = 0; i < oldMatrix.GetLength(0); i++)
 			{
-				array[num2, num3] = oldMatrix[i, num];
-				num3++;
+				rotatedMatrix[newRow, newCol] = oldMatrix[i, oldCol];
+				newCol++;
 			}
-			num2++;
-			num--;
+			newRow++;
+			oldCol--;
 		}
-		return array;
+		return rotatedMatrix;
 	}
 
 	public void RotateMatrix()
@@ -462,12 +462,12 @@ public class Block : BMRecycler
 	public void Rotate(Action<Block> callback)
 	{
 		BMSoundHelper.Play("rotate", false, 1f);
-		string text = string.Format("{0}_Rot", this.transform.GetInstanceID());
+		string tweenId = string.Format("{0}_Rot", this.transform.GetInstanceID());
 		// Finishing any running rotation first keeps a fast double tap from starting the next -90
 		// from a half-turned angle.
-		HOTween.Complete(text);
-		Vector3 value = new Vector3(base.transform.localEulerAngles.x, base.transform.localEulerAngles.y, base.transform.localEulerAngles.z - 90f);
-		TweenParms tweenParms = new TweenParms().Id(text).Prop("localEulerAngles", value).Ease(EaseType.Linear).OnComplete(delegate
+		HOTween.Complete(tweenId);
+		Vector3 targetAngles = new Vector3(base.transform.localEulerAngles.x, base.transform.localEulerAngles.y, base.transform.localEulerAngles.z - 90f);
+		TweenParms tweenParms = new TweenParms().Id(tweenId).Prop("localEulerAngles", targetAngles).Ease(EaseType.Linear).OnComplete(delegate
 		{
 			// Tiles turn +90 against the block's -90, so tile sprites and the video button stay
 			// upright in world space.
@@ -487,10 +487,10 @@ public class Block : BMRecycler
 
 	private void RotateTiles()
 	{
-		foreach (BlockTile current in this.tiles)
+		foreach (BlockTile tile in this.tiles)
 		{
-			Vector3 localEulerAngles = new Vector3(current.transform.localEulerAngles.x, current.transform.localEulerAngles.y, current.transform.localEulerAngles.z + 90f);
-			current.transform.localEulerAngles = localEulerAngles;
+			Vector3 localEulerAngles = new Vector3(tile.transform.localEulerAngles.x, tile.transform.localEulerAngles.y, tile.transform.localEulerAngles.z + 90f);
+			tile.transform.localEulerAngles = localEulerAngles;
 			this.videoButton.transform.localEulerAngles = localEulerAngles;
 		}
 	}
@@ -498,13 +498,13 @@ public class Block : BMRecycler
 	public void ChangeToMagicBlock()
 	{
 		this.IsEnabledVideoButton = false;
-		foreach (BlockTile current in this.tiles)
+		foreach (BlockTile tile in this.tiles)
 		{
-			if (current.HasStar)
+			if (tile.HasStar)
 			{
-				current.SetStar(false);
+				tile.SetStar(false);
 			}
-			current.ShowMagicBlock();
+			tile.ShowMagicBlock();
 		}
 	}
 
@@ -561,20 +561,20 @@ public class Block : BMRecycler
 		{
 			return null;
 		}
-		float num = 0f;
-		float num2 = 2f;
+		float startTime = 0f;
+		float duration = 2f;
 		string idStr = string.Format("{0}indicator", base.GetInstanceID());
 		this.StopAnimationIndicator();
 		this.indicatorAppear.gameObject.SetActive(true);
 		Sequence sequence = new Sequence(new SequenceParms().Loops(-1).Id(idStr));
-		sequence.InsertCallback(num, delegate
+		sequence.InsertCallback(startTime, delegate
 		{
 			this.indicator.gameObject.SetActive(true);
 		});
-		Vector3 value = new Vector3(0f, 0f, -360f);
-		TweenParms tweenParms = new TweenParms().Prop("localEulerAngles", value).Ease(EaseType.Linear);
-		sequence.Insert(num, HOTween.To(this.indicator.gameObject.transform, num2, tweenParms));
-		sequence.InsertCallback(num2 + num, delegate
+		Vector3 spinAngles = new Vector3(0f, 0f, -360f);
+		TweenParms tweenParms = new TweenParms().Prop("localEulerAngles", spinAngles).Ease(EaseType.Linear);
+		sequence.Insert(startTime, HOTween.To(this.indicator.gameObject.transform, duration, tweenParms));
+		sequence.InsertCallback(duration + startTime, delegate
 		{
 			this.indicator.gameObject.SetActive(false);
 		});
