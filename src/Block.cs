@@ -207,8 +207,8 @@ public class Block : BMRecycler
 		int cols = shape.GetLength(1);
 		// Centers the shape on the block origin: a 3-wide shape with gap g gives offsetX = g, so
 		// columns sit at -g, 0, +g.
-		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetX = (cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = (rows - 1f) * BJConst.TILE_GAP * 0.5f;
 		for (int i = 0; i < rows; i++)
 		{
 			for (int j = 0; j < cols; j++)
@@ -216,7 +216,7 @@ public class Block : BMRecycler
 				if (shape[i, j] != 0)
 				{
 					BlockTile tile = BMPool.GetItem<BlockTile>("blockTile", this.transform);
-					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localPosition = new Vector3(BJConst.TILE_GAP * j - this.offsetX, BJConst.TILE_GAP * i - this.offsetY, 0f);
 					tile.transform.localRotation = Quaternion.identity;
 					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
 					tile.SetSprite(spriteName);
@@ -229,8 +229,7 @@ public class Block : BMRecycler
 						// their stars.
 						if ((int)_type < 18)
 						{
-							int roll = BMTool.Rand(0, 100);
-							if (roll < BJHelper.BlockStarGenRate)
+							if (BMTool.Rand(0, 100) < BJHelper.BlockStarGenRate)
 							{
 								tile.SetStar(true);
 							}
@@ -270,8 +269,8 @@ public class Block : BMRecycler
 		string spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
 		int rows = shape.GetLength(0);
 		int cols = shape.GetLength(1);
-		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetX = (cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = (rows - 1f) * BJConst.TILE_GAP * 0.5f;
 		for (int i = 0; i < rows; i++)
 		{
 			for (int j = 0; j < cols; j++)
@@ -279,7 +278,7 @@ public class Block : BMRecycler
 				if (shape[i, j] != 0)
 				{
 					BlockTile tile = BMPool.GetItem<BlockTile>("questBlockTile", this.transform);
-					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localPosition = new Vector3(BJConst.TILE_GAP * j - this.offsetX, BJConst.TILE_GAP * i - this.offsetY, 0f);
 					tile.transform.localRotation = Quaternion.identity;
 					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
 					tile.SetSprite(spriteName);
@@ -289,8 +288,7 @@ public class Block : BMRecycler
 					{
 						if ((int)_type < 18)
 						{
-							int roll = BMTool.Rand(0, 100);
-							if (roll < BJHelper.BlockStarGenRate)
+							if (BMTool.Rand(0, 100) < BJHelper.BlockStarGenRate)
 							{
 								tile.SetStar(true);
 							}
@@ -325,8 +323,8 @@ public class Block : BMRecycler
 		string spriteName = string.Format("block_{0}", BJConst.COLOR[(int)_type]);
 		int rows = shape.GetLength(0);
 		int cols = shape.GetLength(1);
-		this.offsetX = ((float)cols - 1f) * BJConst.TILE_GAP * 0.5f;
-		this.offsetY = ((float)rows - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetX = (cols - 1f) * BJConst.TILE_GAP * 0.5f;
+		this.offsetY = (rows - 1f) * BJConst.TILE_GAP * 0.5f;
 		for (int i = 0; i < rows; i++)
 		{
 			for (int j = 0; j < cols; j++)
@@ -334,7 +332,7 @@ public class Block : BMRecycler
 				if (shape[i, j] != 0)
 				{
 					BlockTile tile = BMPool.GetItem<BlockTile>("blockTile", this.transform);
-					tile.transform.localPosition = new Vector3((float)BJConst.TILE_GAP * (float)j - this.offsetX, (float)BJConst.TILE_GAP * (float)i - this.offsetY, 0f);
+					tile.transform.localPosition = new Vector3(BJConst.TILE_GAP * j - this.offsetX, BJConst.TILE_GAP * i - this.offsetY, 0f);
 					tile.transform.localRotation = Quaternion.identity;
 					tile.transform.localScale = Vector3.one * BJConst.TILE_SCALE;
 					tile.SetSprite(spriteName);
@@ -382,8 +380,7 @@ public class Block : BMRecycler
 		BoxCollider[] colliders = base.GetComponentsInChildren<BoxCollider>();
 		for (int i = 0; i < colliders.Length; i++)
 		{
-			BoxCollider boxCollider = colliders[i];
-			boxCollider.enabled = enable;
+			colliders[i].enabled = enable;
 		}
 	}
 
