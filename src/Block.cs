@@ -224,10 +224,10 @@ public class Block : BMRecycler
 					tile.SetStar(false);
 					if (BJConst.BLOCK_STAR[(int)_type][i, j] == 1)
 					{
-						// Types below 18 roll a star per starred cell with probability
+						// Types below R1_1 roll a star per starred cell with probability
 						// BlockStarGenRate percent (Rand 0..99 < rate); other types always show
 						// their stars.
-						if ((int)_type < 18)
+						if (_type < BJConst.BLOCK_TYPE.R1_1)
 						{
 							if (BMTool.Rand(0, 100) < BJHelper.BlockStarGenRate)
 							{
@@ -286,7 +286,7 @@ public class Block : BMRecycler
 					tile.SetStar(false);
 					if (BJConst.BLOCK_STAR[(int)_type][i, j] == 1)
 					{
-						if ((int)_type < 18)
+						if (_type < BJConst.BLOCK_TYPE.R1_1)
 						{
 							if (BMTool.Rand(0, 100) < BJHelper.BlockStarGenRate)
 							{
