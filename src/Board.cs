@@ -129,8 +129,8 @@ public class Board : MonoBehaviour
 
                 BJConst.BOARD_TYPE boardType = (BJConst.BOARD_TYPE)plan[planIndex][0];
                 BJConst.BLOCK_TYPE blockType = (BJConst.BLOCK_TYPE)plan[planIndex][1];
-                bool star = plan[planIndex][2] == 1 ? true : false;
-                bool invisible = plan[planIndex][3] == 1 ? true : false;
+                bool star = plan[planIndex][2] == 1;
+                bool invisible = plan[planIndex][3] == 1;
 
                 boardTile.Init(boardType, blockType, star, invisible);
                 boardTile.Index = cnt++;
@@ -171,8 +171,8 @@ public class Board : MonoBehaviour
 
                 BJConst.BOARD_TYPE boardType = BJConst.BOARD_TYPE.BASIC;
                 BJConst.BLOCK_TYPE blockType = (BJConst.BLOCK_TYPE)System.Int32.Parse(planString.Substring(2, 2));
-                bool star = System.Int32.Parse(planString.Substring(0, 2)) == 1 ? true : false;
-                bool invisible = System.Int32.Parse(planString.Substring(4, 2)) == 1 ? true : false;
+                bool star = System.Int32.Parse(planString.Substring(0, 2)) == 1;
+                bool invisible = System.Int32.Parse(planString.Substring(4, 2)) == 1;
 
                 boardTile.Init(boardType, blockType, star, invisible);
                 boardTile.Index = cnt++;
@@ -494,7 +494,7 @@ public class Board : MonoBehaviour
 
                 // The 3x3 window holds all nine tiles, so windows are compared by their filled
                 // count. With no filled tile anywhere, the result is an empty list.
-                if (squareTileList.FindAll(t => t.HasBlock == true).Count > maxSquareTileList.FindAll(t => t.HasBlock == true).Count)
+                if (squareTileList.FindAll(t => t.HasBlock).Count > maxSquareTileList.FindAll(t => t.HasBlock).Count)
                 {
                     maxSquareTileList = squareTileList;
 
@@ -737,7 +737,7 @@ public class Board : MonoBehaviour
 
         // The first path point is offset to the left or right at random, between 0.5 and 2 units.
         // This spreads stars that are cleared together.
-        var rightdir = Random.Range(0, 2) == 0 ? true : false;
+        var rightdir = Random.Range(0, 2) == 0;
 
         if (!rightdir)
             randX *= -1f;
@@ -816,7 +816,7 @@ public class Board : MonoBehaviour
         float randX = Random.Range(0.5f, 2f);
         float randY = Random.Range(-1f, -1.5f);
 
-        var rightdir = Random.Range(0, 2) == 0 ? true : false;
+        var rightdir = Random.Range(0, 2) == 0;
 
         if (!rightdir)
             randX *= -1f;
