@@ -742,11 +742,11 @@ public class Board : MonoBehaviour
         if (!rightdir)
             randX *= -1f;
 
-        float seqValue_5 = Random.Range(0.5f, 0.6f);
+        float startDelay = Random.Range(0.5f, 0.6f);
 
         var bounceTweenParam = new TweenParms().Prop("localScale", originalScale * 1.3f).Ease(EaseType.EaseOutExpo);
 
-        seq.Insert(seqValue_5, HOTween.To(go.transform, 0.3f, bounceTweenParam));
+        seq.Insert(startDelay, HOTween.To(go.transform, 0.3f, bounceTweenParam));
 
         Vector3[] path = new Vector3[2];
 
@@ -775,17 +775,17 @@ public class Board : MonoBehaviour
 
         // Each tutorial star flies 0.5 s longer than the one before, because starSequence is never
         // reset in the shown code.
-        seq.Insert(seqValue_5, HOTween.To(go.transform, gSec + starSequence, bounceTweenParam));
+        seq.Insert(startDelay, HOTween.To(go.transform, gSec + starSequence, bounceTweenParam));
 
         bounceTweenParam = new TweenParms().Prop("localScale", originalScale * 0.9f).Ease(EaseType.Linear);
 
-        seq.Insert(seqValue_5 + 0.7f, HOTween.To(go.transform, 0.4f, bounceTweenParam));
+        seq.Insert(startDelay + 0.7f, HOTween.To(go.transform, 0.4f, bounceTweenParam));
 
         Vector3 spinRotation = new Vector3(0, 0, -360);
         // The spin loops forever, and the star is returned to the pool 2 s after it lands.
         bounceTweenParam = new TweenParms().Loops(-1).Prop("localEulerAngles", spinRotation).Ease(EaseType.Linear);
 
-        seq.Insert(seqValue_5, HOTween.To(go.transform, 0.7f, bounceTweenParam));
+        seq.Insert(startDelay, HOTween.To(go.transform, 0.7f, bounceTweenParam));
 
 
         seq.Play();
@@ -827,11 +827,11 @@ public class Board : MonoBehaviour
         path[0] = new Vector3(tPoint.x + randX, tPoint.y - randY, tPoint.z);
         path[1] = pointingWorldPos;
 
-        float seqValue_5 = Random.Range(0f, 0.1f);
+        float startDelay = Random.Range(0f, 0.1f);
 
         var bounceTweenParam = new TweenParms().Prop("localScale", originalScale * 1.3f).Ease(EaseType.EaseOutExpo);
 
-        seq.Insert(seqValue_5, HOTween.To(go.transform, 0.3f, bounceTweenParam));
+        seq.Insert(startDelay, HOTween.To(go.transform, 0.3f, bounceTweenParam));
 
         bounceTweenParam = new TweenParms()
             .Prop("position", new PlugVector3Path(path, PathType.Linear))
@@ -844,11 +844,11 @@ public class Board : MonoBehaviour
                                               });
 
         float gSec = Random.Range(1.2f, 1.5f);
-        seq.Insert(seqValue_5, HOTween.To(go.transform, gSec, bounceTweenParam));
+        seq.Insert(startDelay, HOTween.To(go.transform, gSec, bounceTweenParam));
 
         bounceTweenParam = new TweenParms().Prop("localScale", originalScale * 0.9f).Ease(EaseType.Linear);
 
-        seq.Insert(seqValue_5 + 0.7f, HOTween.To(go.transform, 0.4f, bounceTweenParam));
+        seq.Insert(startDelay + 0.7f, HOTween.To(go.transform, 0.4f, bounceTweenParam));
 
         Vector3 spinRotation = new Vector3(0, 0, -360);
         bounceTweenParam = new TweenParms().Loops(-1).Prop("localEulerAngles", spinRotation).Ease(EaseType.Linear);
