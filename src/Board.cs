@@ -774,7 +774,7 @@ public class Board : MonoBehaviour
 
 
         // Each tutorial star flies 0.5 s longer than the one before, because starSequence is never
-        // reset in the shown code.
+        // reset in this class.
         seq.Insert(startDelay, HOTween.To(go.transform, gSec + starSequence, bounceTweenParam));
 
         bounceTweenParam = new TweenParms().Prop("localScale", originalScale * 0.9f).Ease(EaseType.Linear);
