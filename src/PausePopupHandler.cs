@@ -56,7 +56,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         sfxToggle.IsOn = BMSoundHelper.EnableSFX;
         // The notice setting defaults to on (1) when the key has never been written; any stored
         // value other than 1 reads as off.
-        noticeToggle.IsOn = 1 == PlayerPrefs.GetInt("Setting.enableNotice", 1) ? true : false;
+        noticeToggle.IsOn = 1 == PlayerPrefs.GetInt("Setting.enableNotice", 1);
 
         var version = PriveLio.NativeInterface.GetBundleVersion();
         this.version.text = string.Format("v{0}", version);
@@ -84,7 +84,7 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
     void UpdateUI() {
         privacyNotice.gameObject.SetActive(BMGDPR.IsEU());
         // Read but not used by the layout below; QuestPopupHandler writes this key to 0 on entry.
-        bool isFirstQuest = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1 ? true : false;
+        bool isFirstQuest = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1;
         googlePlay.SetActive(true);
 
         // Fixed layout: background stretched 1.15 in height and every block placed at set local

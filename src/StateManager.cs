@@ -91,7 +91,7 @@ public class QuestBannerButton : MonoBehaviour {
   {
     // A missing key counts as the first visit, so the badge shows until a value other than 1 is
     // stored.
-    bool isFirst = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1 ? true : false;
+    bool isFirst = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1;
 
     newBadge.gameObject.SetActive(isFirst);
 
@@ -110,7 +110,7 @@ public class QuestBannerButton : MonoBehaviour {
 
   void OnEnteredQuestEvent()
   {
-    bool isEnable = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1 ? true : false;
+    bool isEnable = PlayerPrefs.GetInt("IS_FIRST_QUEST", 1) == 1;
     newBadge.gameObject.SetActive(isEnable);
   }
 
