@@ -369,8 +369,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             // Slots that are not OCCUPIED are stored with the values 37 and 4 in place of a type
             // and a rotation.
-            int blockType = 37;
-            int rotateState = 4;
+            int blockType = (int)BJConst.BLOCK_TYPE.NONE;
+            int rotateState = (int)Block.ROTATION.COUNT;
             if (blockJam.blockManager.Blocks[i].State == RECYCLE_STATE.OCCUPIED)
             {
                 blockType = (int)blockJam.blockManager.Blocks[i].Type;
