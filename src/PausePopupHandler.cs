@@ -58,8 +58,8 @@ public class PausePopupHandler : MonoBehaviour, IPopupWnd
         // value other than 1 reads as off.
         noticeToggle.IsOn = 1 == PlayerPrefs.GetInt("Setting.enableNotice", 1);
 
-        var version = PriveLio.NativeInterface.GetBundleVersion();
-        this.version.text = string.Format("v{0}", version);
+        var bundleVersion = PriveLio.NativeInterface.GetBundleVersion();
+        this.version.text = string.Format("v{0}", bundleVersion);
         // Started by name so it can be stopped with StopCoroutine("CoAnimateQuestBanner"); the
         // name must match the method.
         StartCoroutine("CoAnimateQuestBanner");
