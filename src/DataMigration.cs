@@ -9,8 +9,7 @@ public static class DataMigration
     {
         // The marker is written before the copy, so a copy that fails midway is not retried on the
         // next launch.
-        bool hasKey = PlayerPrefs.HasKey("InstantSaveMigration");
-        if(!hasKey)
+        if(!PlayerPrefs.HasKey("InstantSaveMigration"))
         {
             PlayerPrefs.SetString("InstantSaveMigration", "true");
             SetInstantSave();

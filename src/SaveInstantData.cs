@@ -59,8 +59,7 @@ public class SaveInstantData {
             using (BinaryReader br = new BinaryReader(ms))
             {
                 InstantSave data = new InstantSave();
-                bool result = data.LoadFrom(br);
-                if (result)
+                if (data.LoadFrom(br))
                 {
                     return data;
                 }
@@ -88,8 +87,7 @@ public class SaveInstantData {
             using (BinaryReader br = new BinaryReader(ms))
             {
                 InstantSave data = new InstantSave();
-                bool result = data.LoadFrom(br);
-                if (result)
+                if (data.LoadFrom(br))
                 {
                     return data;
                 }
