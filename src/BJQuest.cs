@@ -39,7 +39,7 @@ public abstract class BJQuest : Quest
     {
         get
         {
-            return PlayerPrefs.GetInt(IS_SHOW_REWARD_KEY_PREFIX + ID, 0) == 1 ? true : false;
+            return PlayerPrefs.GetInt(IS_SHOW_REWARD_KEY_PREFIX + ID, 0) == 1;
         }
         set
         {
