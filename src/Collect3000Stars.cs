@@ -99,9 +99,9 @@ public class Collect3000Stars : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
+			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Not clamped: 1,500 stars gives 0.5, and 4,500 gives 1.5.
-			return num / 3000f;
+			return starCount / 3000f;
 		}
 	}
 

@@ -99,10 +99,10 @@ public class Collect300Stars : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
+			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Reads the shared star total, not the event argument; 150 stars gives 0.5, and 600
 			// gives 2.0.
-			return num / 300f;
+			return starCount / 300f;
 		}
 	}
 

@@ -98,10 +98,10 @@ public class Collect5000Stars : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
+			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Same shared star key as the other star quests; 2,500 stars gives 0.5, and the result
 			// is not capped at 1.
-			return num / 5000f;
+			return starCount / 5000f;
 		}
 	}
 

@@ -98,9 +98,9 @@ public class Collect500Stars : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
+			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// 250 stars gives 0.5; above 500 stars, the value exceeds 1.
-			return num / 500f;
+			return starCount / 500f;
 		}
 	}
 

@@ -98,9 +98,9 @@ public class Get10000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Reads the shared ACHIEVED_AMOUNT key; 2,500 points gives 0.25.
-			return num / 10000f;
+			return points / 10000f;
 		}
 	}
 

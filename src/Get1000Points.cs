@@ -98,9 +98,9 @@ public class Get1000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 500 points gives 0.5; 3,000 points gives 3.0, because the result is not clamped.
-			return num / 1000f;
+			return points / 1000f;
 		}
 	}
 

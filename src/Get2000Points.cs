@@ -98,9 +98,9 @@ public class Get2000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Divides the shared point total by 2000; 1,000 points gives 0.5.
-			return num / 2000f;
+			return points / 2000f;
 		}
 	}
 

@@ -98,9 +98,9 @@ public class Get30000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 15,000 points gives 0.5; the value is not capped at 1.
-			return num / 30000f;
+			return points / 30000f;
 		}
 	}
 

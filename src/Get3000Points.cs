@@ -98,9 +98,9 @@ public class Get3000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Shared ACHIEVED_AMOUNT divided by 3000; 1,500 points gives 0.5.
-			return num / 3000f;
+			return points / 3000f;
 		}
 	}
 

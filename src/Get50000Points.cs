@@ -98,9 +98,9 @@ public class Get50000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 25,000 points gives 0.5; the result is not clamped.
-			return num / 50000f;
+			return points / 50000f;
 		}
 	}
 

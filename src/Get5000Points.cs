@@ -98,9 +98,9 @@ public class Get5000Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Reads the shared point total; 2,500 points gives 0.5.
-			return num / 5000f;
+			return points / 5000f;
 		}
 	}
 

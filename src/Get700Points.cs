@@ -98,9 +98,9 @@ public class Get700Points : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
+			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 350 points gives 0.5; 1,400 points gives 2.0, because the result is not clamped.
-			return num / 700f;
+			return points / 700f;
 		}
 	}
 

@@ -98,10 +98,10 @@ public class Use100Rotates : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
+			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// Reads the shared ACHIEVED_ROTATE_COUNT key; 50 rotations gives 0.5, and the value is
 			// not capped at 1.
-			return num / 100f;
+			return rotateCount / 100f;
 		}
 	}
 

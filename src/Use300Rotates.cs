@@ -98,9 +98,9 @@ public class Use300Rotates : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
+			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// 150 rotations gives 0.5; above 300 rotations, the value exceeds 1.
-			return num / 300f;
+			return rotateCount / 300f;
 		}
 	}
 

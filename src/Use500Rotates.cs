@@ -98,9 +98,9 @@ public class Use500Rotates : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
+			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// Shared rotation count divided by 500; 250 rotations gives 0.5.
-			return num / 500f;
+			return rotateCount / 500f;
 		}
 	}
 

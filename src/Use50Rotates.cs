@@ -98,9 +98,9 @@ public class Use50Rotates : BJQuest
 	{
 		get
 		{
-			float num = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
+			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// 25 rotations gives 0.5; 100 rotations gives 2.0, because the result is not clamped.
-			return num / 50f;
+			return rotateCount / 50f;
 		}
 	}
 
