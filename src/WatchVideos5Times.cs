@@ -58,8 +58,8 @@ public class WatchVideos5Times : BJQuest
     public override float Progress {
         get
         {
-            var remainCount = PlayerPrefs.GetInt("ACHIEVED_WATCH_VIDEO_COUNT", 0);
-            return TARGET_COUNT - remainCount;
+            var watchedCount = PlayerPrefs.GetInt("ACHIEVED_WATCH_VIDEO_COUNT", 0);
+            return TARGET_COUNT - watchedCount;
         }
     }
 
