@@ -101,7 +101,7 @@ public class Collect3000Stars : BJQuest
 		{
 			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Not clamped: 1,500 stars gives 0.5, and 4,500 gives 1.5.
-			return starCount / 3000f;
+			return starCount / TARGET_COUNT;
 		}
 	}
 
@@ -112,7 +112,7 @@ public class Collect3000Stars : BJQuest
 		{
 			return;
 		}
-		if (achievedCount >= 3000)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isCollect3000Stars", 1);

@@ -102,7 +102,7 @@ public class Collect300Stars : BJQuest
 			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Reads the shared star total, not the event argument; 150 stars gives 0.5, and 600
 			// gives 2.0.
-			return starCount / 300f;
+			return starCount / TARGET_COUNT;
 		}
 	}
 
@@ -113,7 +113,7 @@ public class Collect300Stars : BJQuest
 			return;
 		}
 		// Inclusive threshold: exactly 300 stars completes the quest.
-		if (achievedCount >= 300)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isCollect300Stars", 1);

@@ -101,7 +101,7 @@ public class Collect5000Stars : BJQuest
 			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// Same shared star key as the other star quests; 2,500 stars gives 0.5, and the result
 			// is not capped at 1.
-			return starCount / 5000f;
+			return starCount / TARGET_COUNT;
 		}
 	}
 
@@ -112,7 +112,7 @@ public class Collect5000Stars : BJQuest
 		{
 			return;
 		}
-		if (achievedCount >= 5000)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isCollect5000Stars", 1);

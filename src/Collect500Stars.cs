@@ -100,7 +100,7 @@ public class Collect500Stars : BJQuest
 		{
 			float starCount = PlayerPrefs.GetInt("ACHIEVED_STAR_COUNT", 0);
 			// 250 stars gives 0.5; above 500 stars, the value exceeds 1.
-			return starCount / 500f;
+			return starCount / TARGET_COUNT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Collect500Stars : BJQuest
 			return;
 		}
 		// The event argument is compared directly; this method keeps no running sum of its own.
-		if (achievedCount >= 500)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isCollect500Stars", 1);

@@ -100,7 +100,7 @@ public class Get10000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Reads the shared ACHIEVED_AMOUNT key; 2,500 points gives 0.25.
-			return points / 10000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -112,7 +112,7 @@ public class Get10000Points : BJQuest
 			return;
 		}
 		// Inclusive threshold: exactly 10,000 points completes the quest.
-		if (achievedCount >= 10000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet10000Points", 1);

@@ -100,7 +100,7 @@ public class Get1000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 500 points gives 0.5; 3,000 points gives 3.0, because the result is not clamped.
-			return points / 1000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get1000Points : BJQuest
 			return;
 		}
 		// The quest fires when the reported count meets or passes the target.
-		if (achievedCount >= 1000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet1000Points", 1);

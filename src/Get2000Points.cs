@@ -100,7 +100,7 @@ public class Get2000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Divides the shared point total by 2000; 1,000 points gives 0.5.
-			return points / 2000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get2000Points : BJQuest
 			// Returns early once achieved, so the flag is written only once.
 			return;
 		}
-		if (achievedCount >= 2000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet2000Points", 1);

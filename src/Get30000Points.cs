@@ -100,7 +100,7 @@ public class Get30000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 15,000 points gives 0.5; the value is not capped at 1.
-			return points / 30000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get30000Points : BJQuest
 			// No state change or write happens after the quest is achieved.
 			return;
 		}
-		if (achievedCount >= 30000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet30000Points", 1);

@@ -100,7 +100,7 @@ public class Get3000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Shared ACHIEVED_AMOUNT divided by 3000; 1,500 points gives 0.5.
-			return points / 3000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get3000Points : BJQuest
 			return;
 		}
 		// Inclusive threshold on the event argument: exactly 3,000 points completes the quest.
-		if (achievedCount >= 3000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet3000Points", 1);

@@ -100,7 +100,7 @@ public class Get50000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 25,000 points gives 0.5; the result is not clamped.
-			return points / 50000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get50000Points : BJQuest
 			// Once achieved, later point events are ignored.
 			return;
 		}
-		if (achievedCount >= 50000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet50000Points", 1);

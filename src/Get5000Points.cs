@@ -100,7 +100,7 @@ public class Get5000Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// Reads the shared point total; 2,500 points gives 0.5.
-			return points / 5000f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get5000Points : BJQuest
 			// Guard ensures ACHIEVED is set at most once per stored flag.
 			return;
 		}
-		if (achievedCount >= 5000)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet5000Points", 1);

@@ -100,7 +100,7 @@ public class Get700Points : BJQuest
 		{
 			float points = PlayerPrefs.GetInt("ACHIEVED_AMOUNT", 0);
 			// 350 points gives 0.5; 1,400 points gives 2.0, because the result is not clamped.
-			return points / 700f;
+			return points / TARGET_POINT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Get700Points : BJQuest
 			return;
 		}
 		// Fires when the reported count meets or passes 700.
-		if (achievedCount >= 700)
+		if (achievedCount >= TARGET_POINT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isGet700Points", 1);

@@ -101,7 +101,7 @@ public class Use100Rotates : BJQuest
 			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// Reads the shared ACHIEVED_ROTATE_COUNT key; 50 rotations gives 0.5, and the value is
 			// not capped at 1.
-			return rotateCount / 100f;
+			return rotateCount / TARGET_COUNT;
 		}
 	}
 
@@ -113,7 +113,7 @@ public class Use100Rotates : BJQuest
 			return;
 		}
 		// Inclusive threshold: exactly 100 rotations completes the quest.
-		if (achievedCount >= 100)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isUse100Rotates", 1);

@@ -100,7 +100,7 @@ public class Use300Rotates : BJQuest
 		{
 			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// 150 rotations gives 0.5; above 300 rotations, the value exceeds 1.
-			return rotateCount / 300f;
+			return rotateCount / TARGET_COUNT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Use300Rotates : BJQuest
 			// The early return keeps the flag from being rewritten on every rotation.
 			return;
 		}
-		if (achievedCount >= 300)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isUse300Rotates", 1);

@@ -100,7 +100,7 @@ public class Use500Rotates : BJQuest
 		{
 			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// Shared rotation count divided by 500; 250 rotations gives 0.5.
-			return rotateCount / 500f;
+			return rotateCount / TARGET_COUNT;
 		}
 	}
 
@@ -112,7 +112,7 @@ public class Use500Rotates : BJQuest
 			return;
 		}
 		// Compares the event argument directly; this method keeps no running sum of its own.
-		if (achievedCount >= 500)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isUse500Rotates", 1);

@@ -100,7 +100,7 @@ public class Use50Rotates : BJQuest
 		{
 			float rotateCount = PlayerPrefs.GetInt("ACHIEVED_ROTATE_COUNT", 0);
 			// 25 rotations gives 0.5; 100 rotations gives 2.0, because the result is not clamped.
-			return rotateCount / 50f;
+			return rotateCount / TARGET_COUNT;
 		}
 	}
 
@@ -111,7 +111,7 @@ public class Use50Rotates : BJQuest
 			// Ignores rotation events after completion.
 			return;
 		}
-		if (achievedCount >= 50)
+		if (achievedCount >= TARGET_COUNT)
 		{
 			base.State = PriveLio.Quest.STATE.ACHIEVED;
 			PlayerPrefs.SetInt("isUse50Rotates", 1);

@@ -80,7 +80,7 @@ public class WatchVideos5Times : BJQuest
 
         // Any count of five or more achieves it, so a skipped event at exactly five still
         // completes on the next one.
-        if(achievedCount >= 5)
+        if(achievedCount >= TARGET_COUNT)
         {
             State = PriveLio.Quest.STATE.ACHIEVED;
             PlayerPrefs.SetInt(IS_ACHIEVED_KEY, 1);
