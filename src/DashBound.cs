@@ -25,7 +25,7 @@ public class DashBound : MonoBehaviour
         // With blockScale 1 and lineWidth 15 the line is 0.15 units wide.
         float borderWidth = blockScale * border * 0.01f;
         float radius = blockScale * round * 0.01f;
-        float lineWidth2 = blockScale * lineWidth * 0.01f;
+        float scaledLineWidth = blockScale * lineWidth * 0.01f;
         float uvScale = lineUVScale;
 
         // destroy before mesh
@@ -42,7 +42,7 @@ public class DashBound : MonoBehaviour
             , blockScale
             , borderWidth
             , radius
-            , lineWidth2
+            , scaledLineWidth
             , uvScale
             , BMCommon.LineOffset.Centered
             , BMCommon.LineOffset.Centered
@@ -55,7 +55,7 @@ public class DashBound : MonoBehaviour
     {
         // In this method the corner radius scales with the rect width rather than blockScale.
         float radius = rc.width * round * 0.01f;
-        float lineWidth2 = blockScale * lineWidth * 0.01f;
+        float scaledLineWidth = blockScale * lineWidth * 0.01f;
         float uvScale = lineUVScale;
 
         // destroy before mesh
@@ -67,7 +67,7 @@ public class DashBound : MonoBehaviour
 
         mesh = BMTool.CreateBoundMeshFromRect(
             rc,
-            lineWidth2,
+            scaledLineWidth,
             radius,
             uvScale,
             BMCommon.LineOffset.Centered
