@@ -114,7 +114,7 @@ public class Board : MonoBehaviour
         {
             for (int j = 0; j < width; j++)
             {
-                // Each plan row is read as board type, block type, star flag (1) and invisible
+                // Each plan row is read as board type, block type, has-block flag (1) and has-star
                 // flag (1). It must have at least four entries.
                 var planIndex = (i * width + j);
 
@@ -129,10 +129,10 @@ public class Board : MonoBehaviour
 
                 BJConst.BOARD_TYPE boardType = (BJConst.BOARD_TYPE)plan[planIndex][0];
                 BJConst.BLOCK_TYPE blockType = (BJConst.BLOCK_TYPE)plan[planIndex][1];
-                bool star = plan[planIndex][2] == 1;
-                bool invisible = plan[planIndex][3] == 1;
+                bool hasBlock = plan[planIndex][2] == 1;
+                bool hasStar = plan[planIndex][3] == 1;
 
-                boardTile.Init(boardType, blockType, star, invisible);
+                boardTile.Init(boardType, blockType, hasBlock, hasStar);
                 boardTile.Index = cnt++;
 
                 tiles.Add(boardTile);
@@ -155,8 +155,8 @@ public class Board : MonoBehaviour
         {
             for (int j = 0; j < width; j++)
             {
-                // Each cell string must be at least 6 characters: two digits for the star flag,
-                // then two for the block type, then two for the invisible flag. A shorter string
+                // Each cell string must be at least 6 characters: two digits for the has-block
+                // flag, then two for the block type, then two for the has-star flag. A shorter string
                 // or non-digits make Int32.Parse or Substring throw.
                 var planString = plan[i * width + j];
 
@@ -171,10 +171,10 @@ public class Board : MonoBehaviour
 
                 BJConst.BOARD_TYPE boardType = BJConst.BOARD_TYPE.BASIC;
                 BJConst.BLOCK_TYPE blockType = (BJConst.BLOCK_TYPE)System.Int32.Parse(planString.Substring(2, 2));
-                bool star = System.Int32.Parse(planString.Substring(0, 2)) == 1;
-                bool invisible = System.Int32.Parse(planString.Substring(4, 2)) == 1;
+                bool hasBlock = System.Int32.Parse(planString.Substring(0, 2)) == 1;
+                bool hasStar = System.Int32.Parse(planString.Substring(4, 2)) == 1;
 
-                boardTile.Init(boardType, blockType, star, invisible);
+                boardTile.Init(boardType, blockType, hasBlock, hasStar);
                 boardTile.Index = cnt++;
 
                 tiles.Add(boardTile);
