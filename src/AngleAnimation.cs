@@ -26,7 +26,7 @@ public class AngleAnimation : MonoBehaviour
 
         TweenParms parms = new TweenParms().Prop("num", endAngle)
                 .Ease(EaseType.EaseOutSine)
-                .OnUpdate(() => UpdateText())
+                .OnUpdate(() => UpdateAngle())
                 .OnComplete(() => num = endAngle);
         seq.Insert(0, HOTween.To(this, durationSec, parms));
 
@@ -35,7 +35,7 @@ public class AngleAnimation : MonoBehaviour
         return seq;
     }
 
-    void UpdateText ()
+    void UpdateAngle ()
     {
         progress.material.SetFloat("_Angle", num);
     }
