@@ -935,7 +935,7 @@ public class BlockJam : MonoBehaviour
                 {
                     ShowVideoAdRotate("Rotate", result2 =>
                     {
-                        var isToClaim = (bool)result2;
+                        var isToClaim = result2;
                         if (isToClaim == true)
                         {
                             GainRewardRotate();
@@ -948,7 +948,7 @@ public class BlockJam : MonoBehaviour
         {
             ShowVideoAdRotate("Rotate", result =>
             {
-                var isToClaim = (bool)result;
+                var isToClaim = result;
                 if (isToClaim == true)
                 {
                     GainRewardRotate();
@@ -991,7 +991,7 @@ public class BlockJam : MonoBehaviour
                     {
                         ShowVideoAdRotate("MagicBlock", result2 =>
                         {
-                            var isToClaim = (bool)result2;
+                            var isToClaim = result2;
                             if (isToClaim == true)
                             {
                                 GainRewardMagicBlock(block);
@@ -1005,7 +1005,7 @@ public class BlockJam : MonoBehaviour
         {
             ShowVideoAdRotate("MagicBlock", result =>
             {
-                var isToClaim = (bool)result;
+                var isToClaim = result;
                 if (isToClaim == true)
                 {
                     GainRewardMagicBlock(block);
@@ -2000,7 +2000,7 @@ public class BlockJam : MonoBehaviour
             return false;
         }
 
-        bool isNeedToUpdateScore = (PlayerPrefs.GetInt("HIGHSCORE_AMOUNT", 0) == 0) ? true : false;
+        bool isNeedToUpdateScore = PlayerPrefs.GetInt("HIGHSCORE_AMOUNT", 0) == 0;
         if (isNeedToUpdateScore == true)
         {
             return false;
@@ -2313,7 +2313,7 @@ public class BlockJam : MonoBehaviour
             // so all three are completed.
             HOTween.Complete(blockManager.Blocks[i].transform.GetInstanceID());
             HOTween.Complete(blockManager.Blocks[i].gameObject.GetInstanceID());
-            HOTween.Complete(((UnityEngine.Object)blockManager.Blocks[i]).GetInstanceID());
+            HOTween.Complete(blockManager.Blocks[i].GetInstanceID());
         }
     }
 
