@@ -933,9 +933,8 @@ public class BlockJam : MonoBehaviour
                 var isToReward = (bool)result;
                 if (isToReward == true)
                 {
-                    ShowVideoAdRotate("Rotate", result2 =>
+                    ShowVideoAdRotate("Rotate", isToClaim =>
                     {
-                        var isToClaim = result2;
                         if (isToClaim == true)
                         {
                             GainRewardRotate();
@@ -946,9 +945,8 @@ public class BlockJam : MonoBehaviour
         }
         else
         {
-            ShowVideoAdRotate("Rotate", result =>
+            ShowVideoAdRotate("Rotate", isToClaim =>
             {
-                var isToClaim = result;
                 if (isToClaim == true)
                 {
                     GainRewardRotate();
@@ -989,9 +987,8 @@ public class BlockJam : MonoBehaviour
                     }
                     else
                     {
-                        ShowVideoAdRotate("MagicBlock", result2 =>
+                        ShowVideoAdRotate("MagicBlock", isToClaim =>
                         {
-                            var isToClaim = result2;
                             if (isToClaim == true)
                             {
                                 GainRewardMagicBlock(block);
@@ -1003,9 +1000,8 @@ public class BlockJam : MonoBehaviour
         }
         else
         {
-            ShowVideoAdRotate("MagicBlock", result =>
+            ShowVideoAdRotate("MagicBlock", isToClaim =>
             {
-                var isToClaim = result;
                 if (isToClaim == true)
                 {
                     GainRewardMagicBlock(block);
