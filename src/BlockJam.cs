@@ -1436,8 +1436,8 @@ public class BlockJam : MonoBehaviour
         // The block's first tile picks the anchor board tile under it. Every other tile is then
         // found from its offset to the first tile, so the drop lines up with the grid and not with
         // the raw finger position.
-        Vector3 worldPos = cam.WorldToScreenPoint(selectedBlock.Tiles[0].transform.position);
-        var mainTile = tk2dUIManager.Instance.RaycastForUIItem(worldPos);
+        Vector3 mainScreenPos = cam.WorldToScreenPoint(selectedBlock.Tiles[0].transform.position);
+        var mainTile = tk2dUIManager.Instance.RaycastForUIItem(mainScreenPos);
         if (mainTile == null)
         {
             return null;
