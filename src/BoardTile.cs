@@ -206,7 +206,7 @@ public class BoardTile : tk2dUIItem
 
     private void SetBlockSprite()
     {
-        ClearHighlightBlock();
+        block.spriteName = SpriteName(blockType);
         block.color = Color.white;
         block.transform.localScale = Vector3.one;
         block.gameObject.SetActive(hasBlock);
